@@ -1,0 +1,18 @@
+using System;
+using System.Globalization;
+using Newtonsoft.Json;
+
+namespace ZalbeRia.TechMobile.Core.Domain
+{
+    public class DateTimeRange
+    {
+        public string StartDate { get; set; }
+        public string EndDate { get; set; }
+
+        [JsonIgnore]
+        public DateTime StartDateTime => DateTime.ParseExact(this.StartDate, "MM/dd/yyyy", CultureInfo.CurrentCulture);
+        [JsonIgnore]
+        public DateTime EndDateTime => DateTime.ParseExact(this.EndDate, "MM/dd/yyyy", CultureInfo.CurrentCulture)
+            .AddDays(1.0);
+    }
+}
