@@ -52,7 +52,7 @@ namespace ZalbeRia.TechMobile.Core
 
             Mvx.ConstructAndRegisterSingleton<IRepository, Repository>();
             Mvx.ConstructAndRegisterSingleton<ICommunicationService, RpcCommunicationService>();
-            Mvx.ConstructAndRegisterSingleton<IAppContext, AppContext>();
+            Mvx.ConstructAndRegisterSingleton<IAppContext, Domain.AppContext>();
             Mvx.ConstructAndRegisterSingleton<IMvxTextProvider, TextProvider>();
 
 		    Mvx.ConstructAndRegisterSingleton<ICacheManager, MemoryCacheManager>();

@@ -3,7 +3,6 @@ using System.Linq;
 using AutoMapper;
 
 using ZalbeRia.TechMobile.Core.Contracts.Dtos;
-using ZalbeRia.TechMobile.Core.Contracts.Messages.Requests;
 using ZalbeRia.TechMobile.Core.Contracts.Messages.Responses;
 using ZalbeRia.TechMobile.Core.DomainEntities;
 
@@ -21,8 +20,9 @@ namespace ZalbeRia.TechMobile.Core
         /// read from the server passes through StringToDate, so its rules apply to all of those
         /// fields.
         /// </summary>
-        protected override void Configure()
+        public AutoMapperProfile()
         {
+            DestinationMemberNamingConvention = new LowerUnderscoreNamingConvention();
             // The outgoing profile leaves TechSkills ignored, so skills have to be filled in
             // separately. Otherwise the User's skill records would be mapped into the DTO by
             // AutoMapper.

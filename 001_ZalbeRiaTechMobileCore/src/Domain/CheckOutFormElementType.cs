@@ -14,6 +14,9 @@ namespace ZalbeRia.TechMobile.Core.Domain
         /// <summary>
         /// A read-only element that displays information and takes no input.
         /// </summary>
-        Info
+        Info,
+        Int,
+        Bool,
+        Date
     }
 }

@@ -45,6 +45,7 @@ namespace ZalbeRia.TechMobile.Core.Localization
         ConnectivityProblem,
         PushNotufyError,
         DoYouReallyWantToCheckOut,
-        DoYouReallyWantToCheckIn
+        DoYouReallyWantToCheckIn,
+        GenericErrorCornTip
     }
 }

@@ -1,4 +1,3 @@
-using ZalbeRia.TechMobile.Core.Constants;
 using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.Contracts.Dtos;
 using ZalbeRia.TechMobile.Core.Contracts.Messages.Requests;

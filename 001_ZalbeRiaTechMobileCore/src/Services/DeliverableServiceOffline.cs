@@ -1,10 +1,8 @@
-using ZalbeRia.TechMobile.Core.Constants;
 using ZalbeRia.TechMobile.Core.Contracts.Messages.Requests;
 using ZalbeRia.TechMobile.Core.Contracts.Messages.Responses;
 using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.Domain;
 using ZalbeRia.TechMobile.Core.DomainEntities;
-using ZalbeRia.TechMobile.Core.Extensions;
 using ZalbeRia.TechMobile.Core.Localization;
 using MvvmCross.Platform;
 
@@ -13,7 +11,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Stream = ZalbeRia.TechMobile.Core.Contracts.Messages.Requests.Stream;
 using Newtonsoft.Json;
 using AutoMapper;
 using ZalbeRia.TechMobile.Core.Contracts.Dtos;

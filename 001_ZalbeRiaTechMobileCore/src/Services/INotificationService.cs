@@ -1,5 +1,4 @@
 using Com.OneSignal.Abstractions;
-using ZalbeRia.TechMobile.Core.DomainEntities;
 
 namespace ZalbeRia.TechMobile.Core.Services
 {

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using ZalbeRia.TechMobile.Core.AppEntities;
 using ZalbeRia.TechMobile.Core.Contracts.Messages;
-using ZalbeRia.TechMobile.Core.Contracts.Messages.Responses;
 using ZalbeRia.TechMobile.Core.Domain;
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Infrastructure.Jobs;
@@ -29,7 +28,7 @@ namespace ZalbeRia.TechMobile.Core.Services
 
         public RpcCommunicationService()
         {
-            var finalUrl = _urlBase;
+            var finalUrl = Environment.GetEnvironmentVariable("TECHAPI_URL") ?? _urlBase;
             _client = new RpcClient(new Uri(finalUrl));
         }
 

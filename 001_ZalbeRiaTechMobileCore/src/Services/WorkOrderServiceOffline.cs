@@ -112,17 +112,17 @@ namespace ZalbeRia.TechMobile.Core.Services
 
         public Task<WorkOrder> AcceptWorkOrder(string serverWorkOrderId)
         {
-            throw new System.NotSupportedException(Translater.T(LocalizeKey.OperationDisallowedByDorrovo));
+            throw new System.NotSupportedException(Translater.T(LocalizeKey.OperationDisallowedByLevel10));
         }
 
         public Task<WorkOrder> ConfirmWorkOrder(string serverWorkOrderId, string confirmationType)
         {
-            throw new System.Exception(Translater.T(LocalizeKey.OperationDisallowedByDorrovo));
+            throw new System.Exception(Translater.T(LocalizeKey.OperationDisallowedByLevel10));
         }
 
         public Task<WorkOrder> DeclineWorkOrder(string serverWorkOrderId)
         {
-            throw new System.NotSupportedException(Translater.T(LocalizeKey.OperationDisallowedByDorrovo));
+            throw new System.NotSupportedException(Translater.T(LocalizeKey.OperationDisallowedByLevel10));
         }
 
         public async Task<WorkOrder> GetWorkOrderByIdAsync(string serverWorkOrderId, bool fromDetails = false)
@@ -137,7 +137,7 @@ namespace ZalbeRia.TechMobile.Core.Services
 
         public Task<WorkOrder> GetWorkOrderByIdAsync(int dbWorkOrderId)
         {
-            throw new System.Exception(Translater.T(LocalizeKey.OperationDisallowedByDorrovo));
+            throw new System.Exception(Translater.T(LocalizeKey.OperationDisallowedByLevel10));
         }
 
         public async Task<WorkOrder> CheckInWorkOrder(string serverWorkOrderId)

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Services;
-using ZalbeRia.TechMobile.Core.Services.Interfaces;
 using ZalbeRia.TechMobile.Core.ViewModels.Base;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;

@@ -10,7 +10,6 @@ using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using MvvmCross.Plugins.Messenger;
 using ZalbeRia.TechMobile.Core.Platform;
-using ZalbeRia.TechMobile.Core.Messages;
 namespace ZalbeRia.TechMobile.Core.ViewModels
 {
     public class SignatureViewModel : ExpirableViewModel

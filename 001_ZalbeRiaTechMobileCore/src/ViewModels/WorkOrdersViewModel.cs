@@ -10,7 +10,6 @@ using ZalbeRia.TechMobile.Core.Platform;
 using ZalbeRia.TechMobile.Core.Services;
 using ZalbeRia.TechMobile.Core.Services.Interfaces;
 using ZalbeRia.TechMobile.Core.ViewModels.Base;
-using ZalbeRia.TechMobile.Core.ViewModels.Interfaces.WorkOrderTab;
 using ZalbeRia.TechMobile.Core.ViewModels.WorkOrders;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
@@ -306,7 +305,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
             switch (menuItem.Name)
             {
                 case TodaysWorkOrders:
-                    ShowViewModel<UniversalWorkOrdersViewModel>(new { workOrderStatus = "Today", isToday = true });
+                    ShowViewModel<UniversalWorkOrdersViewModel>(new { filter = "Today", isToday = true });
                     break;
                 case PendingConfirmation:
                     ShowViewModel<PendingConfirmationsViewModel>();
@@ -315,10 +314,10 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
                     ShowViewModel<PendingAcceptanceViewModel>();
                     break;
                 case AllActiveWorkOrders:
-                    ShowViewModel<UniversalWorkOrdersViewModel>(new { workOrderStatus = "All Active" });
+                    ShowViewModel<UniversalWorkOrdersViewModel>(new { filter = "All Active" });
                     break;
                 case PaymentPending:
-                    ShowViewModel<UniversalWorkOrdersViewModel>(new { workOrderStatus = "Payment Pending" });
+                    ShowViewModel<UniversalWorkOrdersViewModel>(new { filter = "Payment Pending" });
                     break;
                 case NewsAlerts:
                     ShowViewModel<AlertsViewModel>();

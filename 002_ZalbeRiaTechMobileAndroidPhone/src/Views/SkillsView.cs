@@ -6,7 +6,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using ZalbeRia.TechMobile.AndroidPhone.Adapters;
 using ZalbeRia.TechMobile.AndroidPhone.Views.Base;
 using ZalbeRia.TechMobile.Core.Contracts;
 using ZalbeRia.TechMobile.Core.DomainEntities;

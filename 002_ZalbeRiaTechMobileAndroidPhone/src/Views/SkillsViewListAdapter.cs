@@ -5,7 +5,6 @@ using Android.Content;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using ZalbeRia.TechMobile.AndroidPhone.Adapters;
 using ZalbeRia.TechMobile.Core.ViewModels;
 using ZalbeRia.TechMobile.Core.ViewModels.SkillViewModels;
 using MvvmCross.Binding;

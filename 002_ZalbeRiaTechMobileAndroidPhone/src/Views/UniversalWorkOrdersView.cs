@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using MvvmCross.Binding.ExtensionMethods;
-using ZalbeRia.TechMobile.AndroidPhone.Helpers;
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Domain;
 using ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs;

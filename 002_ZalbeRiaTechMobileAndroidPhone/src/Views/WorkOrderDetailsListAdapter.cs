@@ -96,7 +96,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
                     {
                         if (!string.IsNullOrEmpty(repItem.Value))
                         {
-                            Platform.IUserInteraction alert = Mvx.Resolve<Platform.IUserInteraction>();
+                            Core.Platform.IUserInteraction alert = Mvx.Resolve<Core.Platform.IUserInteraction>();
                             alert.ShowDialer(repItem.Value);
                         }
                     };
@@ -113,7 +113,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
                             // Any failure while resolving the navigation service or opening the
                             // map becomes a generic error alert rather than a crash.
                             var address = (repItem as MapLinkItem)?.MapSearchData;
-                            Mvx.Resolve<Platform.INavigation>().ShowOnMap(address);
+                            Mvx.Resolve<Core.Platform.INavigation>().ShowOnMap(address);
                         }
                         catch (System.Exception)
                         {
@@ -128,7 +128,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
                     itemValue.SetTextColor(Color.Blue);
                     itemValue.Click += delegate
                     {
-                        Platform.IUserInteraction userInteraction = Mvx.Resolve<Platform.IUserInteraction>();
+                        Core.Platform.IUserInteraction userInteraction = Mvx.Resolve<Core.Platform.IUserInteraction>();
                         var email = repItem as EmailRepresentItem;
                         // Uses the item's prepared Email when it has one; otherwise builds one
                         // addressed to the shown value.
@@ -143,7 +143,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
                     {
                         if (!string.IsNullOrEmpty(repItem.Value))
                         {
-                            Platform.IUserInteraction alert = Mvx.Resolve<Platform.IUserInteraction>();
+                            Core.Platform.IUserInteraction alert = Mvx.Resolve<Core.Platform.IUserInteraction>();
                             alert.ShowDialer(repItem.Value);
                         }
                     };

@@ -17,6 +17,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views.Base
     public class BaseMvxActivity<T> : MvxActivity<T> where T : BaseViewModel
     {
         public IMvxMessenger Messenger => Mvx.Resolve<IMvxMessenger>();
+        public T Model => ViewModel;
 
         #region Activity
         protected override void OnCreate(Android.OS.Bundle bundle)

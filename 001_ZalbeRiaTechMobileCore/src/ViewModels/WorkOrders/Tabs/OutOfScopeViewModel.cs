@@ -1,9 +1,7 @@
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Localization;
-using ZalbeRia.TechMobile.Core.Messages;
 using ZalbeRia.TechMobile.Core.Platform;
 using ZalbeRia.TechMobile.Core.Services;
-using ZalbeRia.TechMobile.Core.Utils;
 using ZalbeRia.TechMobile.Core.ViewModels.Alerts;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
@@ -276,7 +274,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
                     Description = x.Description,
                     Reason = x.Title
                 }).ToList());
-            ShowViewModel<WorkOrderCheckoutViewModel>(new { jsonData = jsonData });
+            ShowViewModel<WorkOrderCheckoutViewModel>(new { overages = jsonData });
         }
     }
 

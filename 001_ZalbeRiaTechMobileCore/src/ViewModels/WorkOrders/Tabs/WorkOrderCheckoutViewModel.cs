@@ -5,14 +5,11 @@ using System.Linq;
 using MvvmCross.Platform;
 using Newtonsoft.Json;
 
-using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Domain;
 using ZalbeRia.TechMobile.Core.Localization;
-using ZalbeRia.TechMobile.Core.Messages;
 using ZalbeRia.TechMobile.Core.Platform;
 using ZalbeRia.TechMobile.Core.Services;
-using ZalbeRia.TechMobile.Core.ViewModels.WorkOrders;
 
 namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
 {

@@ -69,7 +69,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
         ShowViewModel<DeliverablesViewModel>(new { drId = deliverable.Id });
       else
       {
-        ShowViewModel<DeliverablesCheckoutViewModel>(new { drId = deliverable.Id });
+        ShowViewModel<DeliverablesCheckoutViewModel>(new { id = deliverable.Id });
       }
     }
 

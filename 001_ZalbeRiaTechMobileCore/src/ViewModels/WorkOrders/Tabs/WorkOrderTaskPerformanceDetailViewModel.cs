@@ -1,10 +1,8 @@
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Localization;
-using ZalbeRia.TechMobile.Core.Messages;
 using ZalbeRia.TechMobile.Core.Platform;
 using ZalbeRia.TechMobile.Core.Services;
 using ZalbeRia.TechMobile.Core.ViewModels.Alerts;
-using ZalbeRia.TechMobile.Core.ViewModels.WorkOrders;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using System;

@@ -1,0 +1,6 @@
+namespace ZalbeRia.TechMobile.Core.Caching
+{
+    public interface ICacheManager
+    {
+    }
+}

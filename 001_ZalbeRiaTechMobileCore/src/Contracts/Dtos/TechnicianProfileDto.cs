@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+namespace ZalbeRia.TechMobile.Core.Contracts.Dtos
+{
+    public class TechnicianProfileDto
+    {
+        public int TechID { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public string EmailAddress { get; set; }
+        public string Address { get; set; }
+        public string City { get; set; }
+        public string State { get; set; }
+        public string PostalCode { get; set; }
+        public string Country { get; set; }
+        public string HomePhone { get; set; }
+        public string OtherPhone { get; set; }
+        public int ServiceRange { get; set; }
+        public double Rate { get; set; }
+        public List<SkillProfileDto> TechSkills { get; set; }
+    }
+}

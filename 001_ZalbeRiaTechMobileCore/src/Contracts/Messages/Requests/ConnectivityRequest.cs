@@ -1,0 +1,6 @@
+namespace ZalbeRia.TechMobile.Core.Contracts.Messages.Requests
+{
+    public class ConnectivityRequest : RequestBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZalbeRia.TechMobile.Core.Contracts.Messages.Requests
+{
+    public class ForgotRegisteredEmailRequest : RequestBase
+    {
+        public string TechId { get; set; }
+    }
+}

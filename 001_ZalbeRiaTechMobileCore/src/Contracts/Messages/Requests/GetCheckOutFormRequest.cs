@@ -1,0 +1,11 @@
+using ZalbeRia.TechMobile.Core.Contracts.Dtos;
+
+namespace ZalbeRia.TechMobile.Core.Contracts.Messages.Requests
+{
+    public class GetCheckOutFormRequest : RequestBase
+    {
+        public TokenDto Token { get; set; }
+        public string ReferenceType { get; set; }
+        public string ReferenceID { get; set; }
+    }
+}

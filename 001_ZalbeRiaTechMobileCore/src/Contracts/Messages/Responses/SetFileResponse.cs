@@ -1,0 +1,6 @@
+namespace ZalbeRia.TechMobile.Core.Contracts.Messages.Responses
+{
+    public class SetFileResponse
+    {
+    }
+}

@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using AutoMapper;
+using MvvmCross.Platform;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using SQLite.Net;
+using SQLite.Net.Interop;
+using Xunit;
+using ZalbeRia.TechMobile.Core;
+using ZalbeRia.TechMobile.Core.Contracts.Dtos;
+using ZalbeRia.TechMobile.Core.Contracts.Messages.Requests;
+using ZalbeRia.TechMobile.Core.Data;
+using ZalbeRia.TechMobile.Core.Domain;
+using ZalbeRia.TechMobile.Core.DomainEntities;
+using ZalbeRia.TechMobile.Core.JsonRpc;
+using ZalbeRia.TechMobile.Core.Services;
+
+namespace Core.Tests
+{
+    public class CoreTests : IDisposable
+    {
+        private class Platform : ISQLitePlatform { }
+
+        private readonly string _path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
+        private readonly SQLiteConnection _connection;
+        private readonly Repository _repository;
+
+        public CoreTests()
+        {
+            _connection = new SQLiteConnection(new Platform(), _path);
+            new Database(_connection).Init();
+            _repository = new Repository(_connection);
+        }
+
+        public void Dispose()
+        {
+            _connection.Dispose();
+            File.Delete(_path);
+        }
+
+        private static WorkOrder Order(string id, DateTime serviceDate, bool accepted = true) =>
+            new WorkOrder { ServerWorkOrderId = id, Status = WoStatus.Assigned, IsAssigned = true, IsAccepted = accepted, ServiceDate = serviceDate };
+
+        [Fact]
+        public async Task OfflineListsHoldTheStoredOrdersOfEachFilter()
+        {
+            var done = Order("4", DateTime.Today.AddHours(9));
+            done.IsCheckedIn = done.IsCheckedOut = true;
+            done.Status = WoStatus.Complete;
+            foreach (var order in new[] { Order("3", DateTime.Today.AddDays(3)), Order("1", DateTime.Today.AddHours(12)), Order("2", DateTime.Today.AddHours(12), false), done })
+                await _repository.InsertAsync(order);
+
+            var appContext = new ZalbeRia.TechMobile.Core.Domain.AppContext();
+            var service = new WorkOrderServiceOffline(_repository, appContext, null);
+            await service.SynchronizeAsync();
+
+            Assert.Equal(new[] { "1" }, service.GetWorkOrdersByFilter("Today").Select(x => x.ServerWorkOrderId));
+            Assert.Equal(new[] { "1", "3" }, service.GetWorkOrdersByFilter("All Active").Select(x => x.ServerWorkOrderId));
+            Assert.Equal(2, (int)appContext.ViewBag["All Active"]);
+            Assert.Equal(2, service.TotalOfflineWOs);
+            Assert.Equal("Pending Acceptance", Order("2", DateTime.Today.AddHours(12), false).Filters);
+            Assert.Equal("Payment Pending", done.Filters);
+        }
+
+        [Fact]
+        public void ConfirmationGroupFollowsTheConfirmationWindows()
+        {
+            var order = Order("5", DateTime.Now.AddHours(20));
+            Assert.Equal(ConfirmationType.Confirm24, order.ConfirmationGroup);
+            Assert.Contains("Pending Confirmations,All Active", order.Filters);
+            order.IsConfirmed24Hour = true;
+            Assert.Equal(ConfirmationType.None, order.ConfirmationGroup);
+            order.ServiceDate = DateTime.Now.AddHours(3);
+            Assert.True(order.IsConfirmable4);
+            order.IsConfirmed4Hour = true;
+            Assert.Equal(ConfirmationType.None, order.ConfirmationGroup);
+            Assert.Equal(ConfirmationType.None, Order("6", DateTime.Now.AddHours(30)).ConfirmationGroup);
+        }
+
+        [Fact]
+        public async Task WorkOrderChildrenRoundTripAndGoWithIt()
+        {
+            var order = Order("7", DateTime.Today);
+            order.ServiceLocation = new Location { LocationName = "Store 12" };
+            order.Deliverables = new List<Deliverable> { new Deliverable { DeliverableID = "d1", CheckOutData = new CheckOutData { PhoneNumber = "555" } } };
+            order.Milestones = new List<Milestone> { new Milestone { MilestoneId = "m1" } };
+            await _repository.InsertWithChildrenAsync(order);
+
+            var loaded = await _repository.GetWithChildrenAsync<WorkOrder>(order.Id);
+            Assert.Equal("Store 12", loaded.ServiceLocation.LocationName);
+            Assert.Equal("555", loaded.Deliverables.Single().CheckOutData.PhoneNumber);
+            Assert.Equal("7", loaded.Milestones.Single().WorkOrder.ServerWorkOrderId);
+            Assert.Empty(loaded.WorkOrderFiles);
+
+            await _repository.DeleteAsync(loaded);
+            Assert.Empty(await _repository.GetAllAsync<Milestone>());
+            Assert.Empty(await _repository.GetAllAsync<CheckOutData>());
+        }
+
+        [Fact]
+        public async Task RpcErrorsComeBackAndUnreachableServersThrowUnknown()
+        {
+            Mvx.RegisterType<HttpClient>(() => new HttpClient());
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            var url = new Uri($"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}/rpc/");
+            socket.Stop();
+
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url.ToString());
+            listener.Start();
+            var server = Task.Run(async () =>
+            {
+                var context = await listener.GetContextAsync();
+                var call = JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd());
+                var error = new JObject { ["code"] = -32001, ["message"] = $"{call["jsonrpc"]} {call["method"]} {call["params"]["UserName"]}" };
+                var body = Encoding.UTF8.GetBytes(new JObject { ["jsonrpc"] = "2.0", ["id"] = call["id"], ["error"] = error }.ToString());
+                await context.Response.OutputStream.WriteAsync(body);
+                context.Response.Close();
+            });
+
+            var request = new GetTechStatusRequest { UserName = "jane" };
+            var client = new RpcClient(url);
+            var response = await client.SendRequestAsync(new RpcRequest(request.Id, request.Endpoint, request));
+            await server;
+            Assert.True(response.HasError);
+            Assert.Equal("2.0 GetTechStatus jane", response.Error.Message);
+            Assert.Equal(request.Id, (string)response.Id);
+            Assert.IsType<RpcCustomException>(response.Error.CreateException());
+
+            listener.Close();
+            await Assert.ThrowsAsync<RpcClientUnknownException>(() => client.SendQueueRequestAsync("{}"));
+        }
+
+        [Fact]
+        public void ServerDigestsMapOntoWorkOrders()
+        {
+            Mapper.Initialize(config => config.AddProfile<AutoMapperProfile>());
+            var digest = JsonConvert.DeserializeObject<WorkOrderDigestDto>(
+                "{'WorkOrderID':'100101','TechID':'1001','ServiceDate':'2024-05-01T00:00:00.000','LatestServiceDate':'','lVL10Email':'pm@example.com','IsAccepted':true}");
+            var order = Mapper.Map<WorkOrder>(digest);
+            Assert.Equal("100101", order.ServerWorkOrderId);
+            Assert.Equal(new DateTime(2024, 5, 1, 17, 0, 0), order.ServiceDate);
+            Assert.Null(order.LatestServiceDate);
+            Assert.Equal("pm@example.com", order.lVL10Email);
+            Assert.Equal("Payment Pending", Mapper.Map(new WorkOrderDigestDto { IsCheckedOut = true, Status = WoStatus.Complete }, order).Filters);
+        }
+
+        [Fact]
+        public void PasswordHashIsLowerCaseHexMd5()
+        {
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", ZalbeRia.TechMobile.Core.Security.MD5.GetHashString("abc"));
+        }
+    }
+}
