@@ -22,6 +22,7 @@ namespace ZalbeRia.TechMobile.Core
         /// </summary>
         public AutoMapperProfile()
         {
+            // Destination names are matched whole: splitting them makes AutoMapper 8 fail on .NET 10.
             DestinationMemberNamingConvention = new LowerUnderscoreNamingConvention();
             // The outgoing profile leaves TechSkills ignored, so skills have to be filled in
             // separately. Otherwise the User's skill records would be mapped into the DTO by

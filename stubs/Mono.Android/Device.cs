@@ -2,6 +2,7 @@
 // and keeps the event log (toasts, notifications, outward intents, crashes) that the phone's screen drains.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics.Metrics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -150,9 +151,28 @@ namespace Android.Headless
             return result;
         }
 
+        static long _requests;
+
+        // Counts the app's HTTP requests in flight: the network is busy while one is.
+        static readonly MeterListener Network = Listen();
+
+        static MeterListener Listen()
+        {
+            var listener = new MeterListener
+            {
+                InstrumentPublished = (instrument, l) =>
+                {
+                    if (instrument.Meter.Name == "System.Net.Http" && instrument.Name == "http.client.active_requests") l.EnableMeasurementEvents(instrument);
+                }
+            };
+            listener.SetMeasurementEventCallback<long>((instrument, value, tags, state) => Interlocked.Add(ref _requests, value));
+            listener.Start();
+            return listener;
+        }
+
         /// <summary>
-        /// Waits until the phone is idle: no UI work due, no loading (progress) dialog showing, and nothing run on the UI
-        /// queue or the thread pool for QuietSpell. False when <paramref name="timeout"/> passed first.
+        /// Waits until the phone is idle: no UI work due, no loading (progress) dialog showing, no HTTP request in flight and
+        /// nothing queued on the UI thread or the thread pool for QuietSpell. False when <paramref name="timeout"/> passed first.
         /// </summary>
         public static bool RunUntilIdle(TimeSpan timeout)
         {
@@ -161,15 +181,13 @@ namespace Android.Headless
             if (looper.IsCurrent) throw new InvalidOperationException("RunUntilIdle is called from outside the UI thread.");
             var quiet = (long)QuietSpell.TotalMilliseconds;
             var start = System.Environment.TickCount64;
-            long lastBusy = start, pool = ThreadPool.CompletedWorkItemCount;
+            long lastBusy = start;
             while (true)
             {
                 var now = System.Environment.TickCount64;
-                var completed = ThreadPool.CompletedWorkItemCount;
                 bool loading;
                 lock (Gate) loading = ShownDialogs.Any(d => d is ProgressDialog && d.IsShowing);
-                if (completed != pool || ThreadPool.PendingWorkItemCount > 0 || looper.HasWorkWithin(quiet) || loading) lastBusy = now;
-                pool = completed;
+                if (Interlocked.Read(ref _requests) > 0 || ThreadPool.PendingWorkItemCount > 0 || looper.HasWorkWithin(quiet) || loading) lastBusy = now;
                 lastBusy = Math.Max(lastBusy, looper.LastRun);
                 if (now - lastBusy >= quiet || Killed) return true;
                 if (now - start >= timeout.TotalMilliseconds) return false;

@@ -47,7 +47,7 @@ namespace Core.Tests
                 while (listener.IsListening)
                 {
                     HttpListenerContext context;
-                    try { context = await listener.GetContextAsync(); } catch (HttpListenerException) { return; }
+                    try { context = await listener.GetContextAsync(); } catch { return; }
                     var call = JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd());
                     received.Add(call.ToString(Newtonsoft.Json.Formatting.None));
                     var reply = (string)call["method"] == "SetMilestone"
