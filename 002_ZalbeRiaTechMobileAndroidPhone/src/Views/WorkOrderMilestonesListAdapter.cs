@@ -24,6 +24,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
         private readonly Activity _context;
         private Dictionary<string, List<Milestone>> _dictionary;
         private List<string> _listDataHeader;
+        private System.Collections.IEnumerable _grouped;
 
         public WorkOrderMilestonesListAdapter(Activity context, IMvxAndroidBindingContext bindingContext) : base(context, bindingContext)
         {
@@ -34,24 +35,22 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
         {
             get
             {
-                // The grouping is built once and cached. Later ItemsSource changes do not rebuild
-                // it, and the header list is kept from the first build.
-                if (_dictionary==null)
+                // The grouping is cached until ItemsSource changes.
+                if (_dictionary==null || _grouped != ItemsSource)
                 {
+                    _grouped = ItemsSource;
                     // Example: classes A, B, A give groups A with two milestones and B with one. A
                     // null MilestoneClass would throw here, because a dictionary key cannot be
                     // null.
                     _dictionary = ItemsSource.Cast<Milestone>().ToList().GroupBy(x => x.MilestoneClass).ToDictionary(g => g.Key, g => g.Select(x => x).ToList());
-                    if (_listDataHeader == null)
-                        _listDataHeader = _dictionary.Keys.ToList();
+                    _listDataHeader = _dictionary.Keys.ToList();
                 }
                 return _dictionary;
             }
         }
 
         /// <summary>
-        /// Group count comes from the cached dictionary keys, so it reflects the first ItemsSource
-        /// that was grouped.
+        /// Group count comes from the cached dictionary keys.
         /// </summary>
         public override int Count =>  ItemsSource == null ? 0 : ListDataChild.Keys.Count;
 
