@@ -35,7 +35,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone
         {
             // Black strokes on white, so the JPEG, which has no alpha channel, stays readable.
             var bitmap = _signature.GetImage(Color.Black, Color.White, true, true);
-            // No bitmap means nothing is sent to the view model and the tap does nothing.
+            // No bitmap (nothing drawn) goes to the view model as null, which it refuses.
             if (bitmap != null)
             {
                 using (var stream = new MemoryStream())
@@ -46,6 +46,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone
                     ViewModel.Accept(stream.ToArray());
                 }
             }
+            else ViewModel.Accept(null);
         }
     }
 
