@@ -15,6 +15,6 @@ namespace ZalbeRia.TechMobile.Core.DomainEntities
 
         public string PhoneMessage { get; set; }
 
-        public string Status { get; internal set; }
+        public string Status { get; set; }
     }
 }
