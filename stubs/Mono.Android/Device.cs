@@ -171,7 +171,7 @@ namespace Android.Headless
         }
 
         /// <summary>
-        /// Waits until the phone is idle: no UI work due, no loading (progress) dialog showing, no HTTP request in flight and
+        /// Waits until the phone is idle: no UI work due, no loading (progress) dialog on top, no HTTP request in flight and
         /// nothing queued on the UI thread or the thread pool for QuietSpell. False when <paramref name="timeout"/> passed first.
         /// </summary>
         public static bool RunUntilIdle(TimeSpan timeout)
@@ -186,7 +186,8 @@ namespace Android.Headless
             {
                 var now = System.Environment.TickCount64;
                 bool loading;
-                lock (Gate) loading = ShownDialogs.Any(d => d is ProgressDialog && d.IsShowing);
+                // A loading dialog under a dialog that asks the user something waits for the user, not for work.
+                lock (Gate) loading = ShownDialogs.LastOrDefault(d => d.IsShowing) is ProgressDialog;
                 if (Interlocked.Read(ref _requests) > 0 || ThreadPool.PendingWorkItemCount > 0 || looper.HasWorkWithin(quiet) || loading) lastBusy = now;
                 lastBusy = Math.Max(lastBusy, looper.LastRun);
                 if (now - lastBusy >= quiet || Killed) return true;
