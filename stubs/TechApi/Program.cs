@@ -48,6 +48,8 @@ namespace TechApi
             server._methods = new Methods(server.State, server.BaseUrl);
             server._listener = new HttpListener();
             server._listener.Prefixes.Add(server.BaseUrl);
+            // A TECHAPI_URL naming localhost reaches the same port; without this prefix HttpListener answers it 404 and the app goes offline.
+            server._listener.Prefixes.Add($"http://localhost:{port}/");
             server._listener.Start();
             Task.Run(server.Listen);
             return server;
