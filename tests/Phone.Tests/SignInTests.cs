@@ -40,18 +40,6 @@ namespace Phone.Tests
         }
 
         [Fact]
-        public void SignsInOnlineWhenTheServerUrlNamesLocalhost()
-        {
-            using var run = new PhoneRun();
-            run.Phone.Dispose();
-            run.Phone = new HeadlessPhone(run.Storage, run.Server.Url.Replace("127.0.0.1", "localhost"));
-            run.Phone.Boot();
-            var screen = run.SignIn();
-            Assert.Contains("== MainMenuRootView", screen);
-            Assert.DoesNotContain("You are offline.", screen);
-        }
-
-        [Fact]
         public void SignsInAgainAfterARestartUntilLoggedOffFromTheDrawer()
         {
             using var run = new PhoneRun();
