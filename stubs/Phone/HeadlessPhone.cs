@@ -42,6 +42,7 @@ namespace Phone
         {
             Environment.SetEnvironmentVariable("TECHAPI_URL", _url);
             SetNetwork(true);
+            AutoMapper.Mapper.Reset(); // a new process has no mapping configured yet
             ((OneSignalImplementation)OneSignal.Current).PushId = "push-" + Device.Serial;
             Device.Boot(typeof(ZalbeRia.TechMobile.AndroidPhone.Setup).Assembly,
                 System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"), _storage);
