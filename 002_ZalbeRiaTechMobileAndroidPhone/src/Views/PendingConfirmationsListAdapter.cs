@@ -30,9 +30,8 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
         {
             get
             {
-                // Built once and cached; later changes to ItemsSource are not picked up while
-                // _dictionary is set.
-                if (_dictionary == null)
+                // Rebuilt on every read, so a reloaded ItemsSource shows.
+                _listDataHeader.Clear();
                 {
                     string scheduleConfirmation = "Schedule Confirmation";
                     string appointmentConfirmation = "Appointment Confirmation";
