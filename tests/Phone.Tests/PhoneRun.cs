@@ -31,6 +31,13 @@ namespace Phone.Tests
             return Screen;
         }
 
+        /// <summary>Waits (5 s at most) for text that work the phone does not count as busy (database writes) puts on the screen.</summary>
+        public string WaitFor(string text)
+        {
+            for (var i = 0; i < 50 && !Screen.Contains(text); i++) Do("wait 0.1");
+            return Screen;
+        }
+
         public string SignIn(string email = "tech1@example.com", string password = "Passw0rd!") =>
             Do("type UserNameEditText " + email, "click LoginButton", "type PasswordEditText " + password, "click LoginButton");
 
