@@ -42,7 +42,6 @@ namespace Phone
         {
             Environment.SetEnvironmentVariable("TECHAPI_URL", _url);
             SetNetwork(true);
-            AutoMapper.Mapper.Reset(); // a new process has no mapping configured yet
             ((OneSignalImplementation)OneSignal.Current).PushId = "push-" + Device.Serial;
             AutoMapper.Mapper.Reset(); // a new app process: the app initializes the mapper again
             Device.Boot(typeof(ZalbeRia.TechMobile.AndroidPhone.Setup).Assembly,
