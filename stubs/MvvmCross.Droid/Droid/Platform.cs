@@ -77,7 +77,7 @@ namespace MvvmCross.Droid.Platform
         public Activity Activity => Device.Top;
     }
 
-    /// <summary>Runs the action at once on the UI thread, else posts it there.</summary>
+    /// <summary>Runs the action at once on the UI thread, else posts it there; with no UI thread (the app has ended) nothing runs.</summary>
     internal sealed class MvxAndroidMainThreadDispatcher : IMvxMainThreadDispatcher
     {
         public bool RequestMainThreadAction(Action action, bool maskExceptions = true)
@@ -94,7 +94,9 @@ namespace MvvmCross.Droid.Platform
                 }
             };
             var context = Application.SynchronizationContext;
-            if (Looper.MyLooper() != null || context == null)
+            if (context == null)
+                return false;
+            if (Looper.MyLooper() != null)
                 run();
             else
                 context.Post(_ => run(), null);
