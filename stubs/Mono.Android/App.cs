@@ -185,11 +185,6 @@ namespace Android.App
             OptionsMenu = OnCreateOptionsMenu(menu) && OnPrepareOptionsMenu(menu) ? menu : null;
         }
 
-        public void RunOnUiThread(Action action)
-        {
-            if (Looper.MyLooper() != null) action();
-            else Device.Post(action);
-        }
     }
 
     /// <summary>Hosts a TabHost (@android:id/tabhost) whose tabs start activities inside this one.</summary>

@@ -94,7 +94,6 @@ namespace Android.App
 
         public void SetButton3(string text, EventHandler<DialogClickEventArgs> handler) => SetButton((int)DialogButtonType.Neutral, text, handler);
 
-        public Button GetButton(int whichButton) => _buttons.FirstOrDefault(b => b.Which == whichButton).Button;
 
         /// <summary>A pressed button runs its listener, then dismisses the dialog.</summary>
         void SetButton(int which, string text, EventHandler<DialogClickEventArgs> handler)

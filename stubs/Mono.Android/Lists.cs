@@ -256,14 +256,6 @@ namespace Android.Widget
             return _expanded.Add(groupPos);
         }
 
-        public bool CollapseGroup(int groupPos)
-        {
-            MarkDirty();
-            return _expanded.Remove(groupPos);
-        }
-
-        public bool IsGroupExpanded(int groupPosition) => _expanded.Contains(groupPosition);
-
         /// <summary>Harness: the group and child shown by row <paramref name="index"/> (Child is -1 for a group header).</summary>
         public (int Group, int Child) GetRowPosition(int index) => _rows[index];
 
@@ -363,7 +355,6 @@ namespace Android.Widget
             }
         }
 
-        public int SelectedItemPosition => _selected;
 
         public Java.Lang.Object SelectedItem => _selected >= 0 && _selected < (_adapter?.Count ?? 0) ? _adapter.GetItem(_selected) : null;
 
@@ -410,7 +401,6 @@ namespace Android.Widget
 
         internal Activity CurrentChild => _current < 0 ? null : _tabs[_current].Child;
 
-        public int TabCount => _tabs.Count;
 
         public TabSpec NewTabSpec(string tag) => new TabSpec(tag);
 

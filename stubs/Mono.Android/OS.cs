@@ -22,7 +22,6 @@ namespace Android.OS
         public ICollection<string> KeySet() => _values.Keys;
         public bool ContainsKey(string key) => _values.ContainsKey(key);
         public object Get(string key) => _values.TryGetValue(key, out var v) ? v : null;
-        public void PutString(string key, string value) => _values[key] = value;
         public string GetString(string key) => Get(key) as string;
         internal void Put(string key, object value) => _values[key] = value;
     }

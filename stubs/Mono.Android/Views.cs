@@ -90,19 +90,6 @@ namespace Android.Views
             }
         }
 
-        /// <summary>Visible, with every ancestor visible, in a window.</summary>
-        public bool IsShown
-        {
-            get
-            {
-                for (View v = this; ; v = v.Parent)
-                {
-                    if (v._visibility != ViewStates.Visible) return false;
-                    if (v.Parent == null) return v is DecorView;
-                }
-            }
-        }
-
         public IBinder WindowToken => Root is DecorView d ? d.Window.Token : null;
 
         internal View Root
@@ -124,21 +111,6 @@ namespace Android.Views
         {
             if (Click == null) return false;
             Click(this, EventArgs.Empty);
-            return true;
-        }
-
-        public bool PerformLongClick()
-        {
-            if (LongClick == null) return false;
-            var args = new LongClickEventArgs(true);
-            LongClick(this, args);
-            return args.Handled;
-        }
-
-        public bool RequestFocus()
-        {
-            if (!(Root is DecorView d)) return false;
-            d.Window.CurrentFocus = this;
             return true;
         }
 

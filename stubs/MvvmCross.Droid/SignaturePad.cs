@@ -41,7 +41,6 @@ namespace Xamarin.Controls
 
         public ImageView BackgroundImageView { get; }
 
-        public IReadOnlyList<Stroke> Strokes => _strokes;
 
         public bool IsBlank => _strokes.Count == 0;
 
