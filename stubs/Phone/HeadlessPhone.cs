@@ -43,6 +43,7 @@ namespace Phone
             Environment.SetEnvironmentVariable("TECHAPI_URL", _url);
             SetNetwork(true);
             ((OneSignalImplementation)OneSignal.Current).PushId = "push-" + Device.Serial;
+            AutoMapper.Mapper.Reset(); // a new app process: the app initializes the mapper again
             Device.Boot(typeof(ZalbeRia.TechMobile.AndroidPhone.Setup).Assembly,
                 System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"), _storage);
             Device.RunUntilIdle(Timeout);
