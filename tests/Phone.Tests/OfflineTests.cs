@@ -46,13 +46,16 @@ namespace Phone.Tests
             run.Do("item WorkOrderListView 1", "item universal_work_orders_list 1 1", "click Check In");
             Assert.Contains("Please call 9725550199 to check-in.", run.Screen);
             Assert.Contains("! intent: android.intent.action.DIAL tel:9725550199", run.Do("dialog Yes"));
+            // The groups show expanded only when the milestones were read before the tab resumed.
+            if (!run.Do("tab 2").Contains("Serial number")) run.Do("item workordermilestonesList 1");
+            run.Do("item workordermilestonesList 1 1", "type MilestoneValueEditText SN-42", "click milestonesSaveButton");
             run.Do("tab 4", "item WorkOrderTasksListView 1 1", "picture " + Path.Combine(AppContext.BaseDirectory, "Resources", "drawable", "logo.png"),
                 "click ib_menu", "dialog Camera", "type editText_input Rack done", "click btn_submit",
                 "item WorkOrderTasksListView 1 2", "type ElementValue#1 SN-1", "type ElementValue#2 Yes", "click SubmitButton",
                 "sign signature_pad", "click ButtonSignatureAccept",
                 "click Check Out", "type ElementValue#1 Installed", "type ElementValue#2 Clean", "click SubmitButton", "dialog OK",
                 "item WorkOrderListView 7", "longitem listView 1", "dialog OK", "back");
-            Assert.Equal(6, Queued(run));
+            Assert.Equal(7, Queued(run));
             lock (state) Assert.False(state.WorkOrder("100101").IsCheckedIn);
 
             Assert.Contains("! toast: You are online.", run.Do("net on"));
@@ -63,6 +66,7 @@ namespace Phone.Tests
                 Assert.True(order.IsCheckedIn && order.IsCheckedOut);
                 Assert.All(order.Deliverables, d => Assert.Equal("Submitted", d.Status));
                 Assert.Contains(order.Files, f => f.FileComment == "Rack done");
+                Assert.Equal("SN-42", order.Milestones.First(m => m.MilestoneID == "9001").MilestoneValue);
                 Assert.Contains("1001", state.Messages.First(m => m.MessageId == "77").AckedBy);
             }
         }
