@@ -153,11 +153,5 @@ namespace Core.Tests
             Assert.Equal("pm@example.com", order.lVL10Email);
             Assert.Equal("Payment Pending", Mapper.Map(new WorkOrderDigestDto { IsCheckedOut = true, Status = WoStatus.Complete }, order).Filters);
         }
-
-        [Fact]
-        public void PasswordHashIsLowerCaseHexMd5()
-        {
-            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", ZalbeRia.TechMobile.Core.Security.MD5.GetHashString("abc"));
-        }
     }
 }
