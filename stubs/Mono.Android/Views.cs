@@ -103,7 +103,6 @@ namespace Android.Views
         }
 
         public event EventHandler Click;
-        public event EventHandler<LongClickEventArgs> LongClick;
 
         public void SetBackgroundColor(Color color) => BackgroundColor = color;
 
@@ -123,13 +122,6 @@ namespace Android.Views
         protected virtual void OnFinishInflate() { }
 
         internal void FinishInflate() => OnFinishInflate();
-
-        public class LongClickEventArgs : EventArgs
-        {
-            public LongClickEventArgs(bool handled) { Handled = handled; }
-
-            public bool Handled { get; set; }
-        }
     }
 
     public abstract class ViewGroup : View

@@ -221,7 +221,7 @@ namespace MvvmCross.Binding
         public override void Dispose() => _changed?.RemoveEventHandler(_target, _handler);
     }
 
-    /// <summary>An event of the view (Click, LongClick) that runs the bound command when it can execute.</summary>
+    /// <summary>An event of the view (such as Click) that runs the bound command when it can execute.</summary>
     internal sealed class MvxEventCommandTargetBinding : MvxTargetBinding
     {
         private readonly object _target;
