@@ -253,11 +253,12 @@ namespace ZalbeRia.TechMobile.Core.Services.Online
             var json = await _communicationService.GetAsync<GetCheckOutFormRequest, JObject>(
                 new GetCheckOutFormRequest { Token = _appContext.Token, ReferenceType = referenceType, ReferenceID = referenceId });
             var form = json.ToObject<GetCheckOutFormResponse>();
+            var serialized = json.ToString(Formatting.None);
 
             return new CheckOutData
             {
-                GetCheckOutFormResponseJsonSerialized = json.ToString(Formatting.None),
-                FormJsonSerialized = json.ToString(Formatting.None),
+                GetCheckOutFormResponseJsonSerialized = serialized,
+                FormJsonSerialized = serialized,
                 PhoneNumber = form.PhoneNumber,
                 PhoneMessage = form.PhoneMessage,
                 Status = form.Status
