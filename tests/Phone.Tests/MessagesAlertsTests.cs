@@ -1,16 +1,11 @@
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using Android.Headless;
 using Android.Text;
-using MvvmCross.Core.ViewModels;
-using MvvmCross.Core.Views;
 using MvvmCross.Platform;
 using Xunit;
 using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.DomainEntities;
-using ZalbeRia.TechMobile.Core.ViewModels;
 
 namespace Phone.Tests
 {
@@ -78,8 +73,7 @@ namespace Phone.Tests
             run.WaitFor("Synced Records: 6 from 6");
             var logs = await Mvx.Resolve<IRepository>().GetAllAsync<Log>();
 
-            Device.OnUi(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(LogsViewModel), new Dictionary<string, string>())));
-            var screen = run.Do("screen");
+            var screen = run.Do("item WorkOrderListView 9");
 
             Assert.Contains("== LogsView", screen);
             for (var i = 0; i < 5; i++)

@@ -56,7 +56,8 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
                 new WorkOrderMenuItem { Name = PaymentPending, CountWorkOrders = 0 },
                 new WorkOrderMenuItem { Name = NewsAlerts, CountWorkOrders = 0 },
                 new WorkOrderMenuItem { Name = Messages, CountWorkOrders = 0 },
-                new WorkOrderMenuItem { Name = SyncWorkOrders, DoNotShowCount = true, CountWorkOrders = 1 }
+                new WorkOrderMenuItem { Name = SyncWorkOrders, DoNotShowCount = true, CountWorkOrders = 1 },
+                new WorkOrderMenuItem { Name = Logs, DoNotShowCount = true, CountWorkOrders = 1 }
             };
         }
 
@@ -350,7 +351,6 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 					    IsBusy = false;
 					}
 					break;
-                // No menu item carries this name, so this case is reached only if one is added.
                 case Logs:
 					ShowViewModel<LogsViewModel>();
 				    break;
