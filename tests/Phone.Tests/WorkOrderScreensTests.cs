@@ -123,18 +123,18 @@ namespace Phone.Tests
         public void OutOfScopeExplainsTheOverageInQuartersThenCheckOutCarriesIt()
         {
             using var run = new PhoneRun();
-            Wo(run, "100102").StartServiceDate = DateTime.Now.AddMinutes(-90);
+            Wo(run, "100102").StartServiceDate = DateTime.Now.AddMinutes(-91);
             run.SignIn();
             run.Do("item WorkOrderListView 1", "item universal_work_orders_list 1 2");
             var summary = run.Do("click Check Out");
-            Assert.Contains("\"Overage: 30 min\"", summary);
-            Assert.Contains("\"Remaining: 30 min\"", summary);
+            Assert.Contains("\"Overage: 31 min\"", summary);
+            Assert.Contains("\"Remaining: 31 min\"", summary);
 
-            Assert.Contains("[DurationSpinner] MvxSpinner \"30 min\"", run.Do("menu Add", "select DurationSpinner 2"));
-            run.Do("select DurationSpinner 1", "select ReasonSpinner 3", "type DescriptionEditText Drive died");
+            Assert.Contains("[DurationSpinner] MvxSpinner \"45 min\"", run.Do("menu Add", "select DurationSpinner 3"));
+            run.Do("select DurationSpinner 2", "select ReasonSpinner 3", "type DescriptionEditText Drive died");
             var half = run.Do("dialog OK");
-            Assert.Contains("\"Explained: 15 min\"", half);
-            Assert.Contains("\"Remaining: 15 min\"", half);
+            Assert.Contains("\"Explained: 30 min\"", half);
+            Assert.Contains("\"Remaining: 1 min\"", half);
             Assert.Contains("-- menu: Add", half);
 
             Assert.Contains("-- menu: Done", run.Do("menu Add", "dialog OK"));

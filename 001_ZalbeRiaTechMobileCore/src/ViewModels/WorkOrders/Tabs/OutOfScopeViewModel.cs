@@ -92,10 +92,10 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
                 // A new list is built on every read, so a selected Duration is never the same
                 // instance as an item of a later read.
                 List<Duration> l = new List<Duration>();
-                // Integer division drops any leftover under 15, so with 50 minutes remaining the
-                // choices are 15, 30 and 45. With fewer than 15 minutes, or a negative remaining,
-                // the list is empty.
-                int steps = _remaining / 15;
+                // The step count is rounded up, so with 50 minutes remaining the choices are 15,
+                // 30, 45 and 60, the last covering the leftover. With nothing remaining, or a
+                // negative remaining, the list is empty.
+                int steps = (_remaining + 14) / 15;
                 for (int i = 1; i < steps + 1; i++)
                 {
                     l.Add(new Duration
@@ -245,8 +245,8 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
                 Description = Description
             });
 
-            // Remaining is not checked against the chosen duration. Suggestions never exceed the
-            // remaining minutes as it stood when they were read.
+            // Remaining is not checked against the chosen duration. Suggestions exceed the
+            // remaining minutes as it stood when they were read by less than one step.
             _remaining -= SelectedSuggestionDuration.Time;
             _explained += SelectedSuggestionDuration.Time;
 
@@ -255,9 +255,9 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
             OutOfScopeRepresenterItems[0].DescriptionItems[3].Value = _explained;
             OutOfScopeRepresenterItems[0].DescriptionItems[4].Value = _remaining;
 
-            // Done only when remaining is exactly zero. With 50 minutes overage, the 15-minute
-            // steps can reach 45 but never 50.
-            IsDone = _remaining == 0;
+            // Done once nothing remains. With 50 minutes overage, the 60-minute step covers it
+            // and leaves remaining below zero.
+            IsDone = _remaining <= 0;
             // Editing row values raises no change of its own, so this flag tells the view to
             // redraw.
             IsNeedReload = true;
