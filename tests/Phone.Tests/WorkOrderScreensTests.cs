@@ -98,7 +98,10 @@ namespace Phone.Tests
             Assert.Contains("Check In required before Submitting Milestones", run.Do("type MilestoneValueEditText SN-42", "click milestonesSaveButton"));
 
             run.Do("dialog OK", "back", "tab 1", "click Check In", "dialog OK", "tab 2");
-            run.Do("item workordermilestonesList 1 3", "item OptionsList 2");
+            var refused = run.Do("item workordermilestonesList 1 3", "click milestonesSaveButton");
+            Assert.Contains("is not a valid value", refused);
+            Assert.Contains("[OptionsList]", refused);
+            run.Do("back", "item OptionsList 2");
             Assert.Contains("[cellmilestoneImage#3] ImageView @tick_25x25px", run.Do("click milestonesSaveButton"));
             Assert.Equal("Partly working", Wo(run, "100101").Milestones.Single(m => m.MilestoneID == "9003").MilestoneValue);
 

@@ -1,5 +1,6 @@
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Localization;
+using ZalbeRia.TechMobile.Core.Messages;
 using ZalbeRia.TechMobile.Core.Platform;
 using ZalbeRia.TechMobile.Core.Services;
 using ZalbeRia.TechMobile.Core.ViewModels.Alerts;
@@ -143,6 +144,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
             }
             catch (Exception ex)
             {
+                Messenger.Publish(new ErrorMvxMessage(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), ex.Message));
             }
             IsBusy = false;
         }
