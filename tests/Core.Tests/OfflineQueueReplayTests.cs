@@ -80,13 +80,7 @@ namespace Core.Tests
             Assert.Equal(payloads.Select(p => JObject.Parse(p).ToString(Newtonsoft.Json.Formatting.None)), received);
             Assert.Empty(await repository.GetAllAsync<OfflineQueue>());
             Assert.Equal(new[] { "CheckInToWorkOrder", "SetMilestone", "SubmitCheckOutForm" }, (await repository.GetAllAsync<Log>()).Select(x => x.Method));
-
-            // With the server gone the replay stops and the row waits for the next sync.
             listener.Close();
-            await server;
-            await repository.InsertAsync(new OfflineQueue { Endpoint = "AckMessage", RequestPayload = payloads[0] });
-            await Assert.ThrowsAsync<RpcClientUnknownException>(() => sync.SyncOfflineQueueAsync());
-            Assert.Single(await repository.GetAllAsync<OfflineQueue>());
             connection.Dispose();
         }
     }

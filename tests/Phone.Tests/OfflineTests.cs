@@ -72,19 +72,24 @@ namespace Phone.Tests
         }
 
         [Fact]
-        public void ALostServerSwitchesOfflineUntilItAnswersAgain()
+        public void ALostServerSwitchesOfflineUntilItAnswersAgainThenTheQueueGoesUp()
         {
             using var run = new PhoneRun();
             run.SignIn();
             Synced(run);
+            run.Do("net off", "item WorkOrderListView 7", "longitem listView 1", "dialog OK", "back");
             run.Server.Stop();
 
-            Assert.Contains("! toast: You are offline.", run.Do("item WorkOrderListView 8"));
+            Assert.Contains("! toast: You are offline.", run.Do("net on"));
+            Assert.Equal(1, Queued(run));
 
+            // The restarted back end keeps its sign-ins, as a real one keeps them in its database.
             var again = TechApiServer.Start(new Uri(run.Server.BaseUrl).Port);
+            lock (again.State) again.State.Sessions.AddRange(run.Server.State.Sessions);
             try
             {
-                Assert.Contains("! toast: You are online.", Until(run, s => s.Contains("You are online.")));
+                Until(run, s => Queued(run) == 0);
+                lock (again.State) Assert.Contains("1001", again.State.Messages.First(m => m.MessageId == "77").AckedBy);
             }
             finally
             {

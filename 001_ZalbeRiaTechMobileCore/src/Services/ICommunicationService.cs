@@ -26,6 +26,11 @@ namespace ZalbeRia.TechMobile.Core.Services
         Task GetQueueAsync(string endpoint, string request);
 
         /// <summary>
+        /// Switches the app offline after a lost connection and polls until the server answers.
+        /// </summary>
+        void GoOffline();
+
+        /// <summary>
         /// Builds the JSON-RPC text for a request so it can be queued and sent later through
         /// GetQueueAsync.
         /// </summary>

@@ -126,15 +126,20 @@ namespace ZalbeRia.TechMobile.Core.Services
             }
             catch (RpcClientUnknownException)
             {
-                // The flag check makes the switch to offline happen once: the state message and
-                // ConnectivityJob start only on the online-to-offline transition.
-                if (Mvx.Resolve<IAppContext>().IsOnline)
-                {
-                    Mvx.Resolve<IAppContext>().IsOnline = false;
-                    Mvx.Resolve<IMvxMessenger>().Publish(new ConnectivityStateMessage(false));
-                    Mvx.Resolve<JobManager>().Run<ConnectivityJob>();
-                }
+                GoOffline();
                 return default(TResponse);
+            }
+        }
+
+        public void GoOffline()
+        {
+            // The flag check makes the switch to offline happen once: the state message and
+            // ConnectivityJob start only on the online-to-offline transition.
+            if (Mvx.Resolve<IAppContext>().IsOnline)
+            {
+                Mvx.Resolve<IAppContext>().IsOnline = false;
+                Mvx.Resolve<IMvxMessenger>().Publish(new ConnectivityStateMessage(false));
+                Mvx.Resolve<JobManager>().Run<ConnectivityJob>();
             }
         }
 

@@ -22,8 +22,8 @@ namespace ZalbeRia.TechMobile.Core.Services.Online
 
         /// <summary>
         /// Each row is removed once it went through. A request the server rejects is dropped too,
-        /// as sending it again would not change the answer. A lost connection stops the replay
-        /// and keeps the rest for the next sync.
+        /// as sending it again would not change the answer. A lost connection stops the replay,
+        /// keeps the rest and switches offline, so the queue goes up once the server answers.
         /// </summary>
         public async Task SyncOfflineQueueAsync()
         {
@@ -38,6 +38,11 @@ namespace ZalbeRia.TechMobile.Core.Services.Online
                 catch (RpcCustomException exception)
                 {
                     Mvx.Resolve<ILogger>().Exception(exception);
+                }
+                catch (RpcClientUnknownException)
+                {
+                    _communicationService.GoOffline();
+                    return;
                 }
 
                 await _repository.DeleteAsync(item);
