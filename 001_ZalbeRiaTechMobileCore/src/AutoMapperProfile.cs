@@ -3,6 +3,7 @@ using System.Linq;
 using AutoMapper;
 
 using ZalbeRia.TechMobile.Core.Contracts.Dtos;
+using ZalbeRia.TechMobile.Core.Contracts.Messages.Requests;
 using ZalbeRia.TechMobile.Core.Contracts.Messages.Responses;
 using ZalbeRia.TechMobile.Core.DomainEntities;
 

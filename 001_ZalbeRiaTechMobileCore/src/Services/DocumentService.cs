@@ -1,6 +1,8 @@
 using ZalbeRia.TechMobile.Core.Data;
+using ZalbeRia.TechMobile.Core.Domain;
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Infrastructure.Logging;
+using ZalbeRia.TechMobile.Core.Platform;
 using MvvmCross.Platform;
 using MvvmCross.Plugins.File;
 using System;

@@ -1,4 +1,5 @@
 using Com.OneSignal.Abstractions;
+using ZalbeRia.TechMobile.Core.DomainEntities;
 
 namespace ZalbeRia.TechMobile.Core.Services
 {

@@ -5,6 +5,7 @@ using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using AutoMapper;
 using ZalbeRia.TechMobile.Core.Contracts.Messages.Requests;
+using ZalbeRia.TechMobile.Core.Contracts.Dtos;
 using ZalbeRia.TechMobile.Core.Messages;
 using MvvmCross.Plugins.Messenger;
 using MvvmCross.Platform;

@@ -9,6 +9,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using ZalbeRia.TechMobile.Core.Contracts.Messages.Responses;
+using ZalbeRia.TechMobile.Core.Extensions;
 using MvvmCross.Platform;
 
 namespace ZalbeRia.TechMobile.Core.Services

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using ZalbeRia.TechMobile.Core.Extensions;
 using MvvmCross.Platform;
 
 namespace ZalbeRia.TechMobile.Core.Services

@@ -1,4 +1,6 @@
 using Com.OneSignal.Abstractions;
+using ZalbeRia.TechMobile.Core.DomainEntities;
+using ZalbeRia.TechMobile.Core.Extensions;
 using ZalbeRia.TechMobile.Core.Infrastructure.Logging;
 using ZalbeRia.TechMobile.Core.Platform;
 using MvvmCross.Platform;

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using ZalbeRia.TechMobile.Core.AppEntities;
 using ZalbeRia.TechMobile.Core.Contracts.Messages;
+using ZalbeRia.TechMobile.Core.Contracts.Messages.Responses;
 using ZalbeRia.TechMobile.Core.Domain;
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Infrastructure.Jobs;

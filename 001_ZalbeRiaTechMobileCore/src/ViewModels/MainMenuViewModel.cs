@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Services;
+using ZalbeRia.TechMobile.Core.Services.Interfaces;
 using ZalbeRia.TechMobile.Core.ViewModels.Base;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;

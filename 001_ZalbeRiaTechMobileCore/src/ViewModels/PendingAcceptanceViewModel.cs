@@ -4,6 +4,7 @@ using ZalbeRia.TechMobile.Core.Platform;
 using ZalbeRia.TechMobile.Core.Services;
 using MvvmCross.Platform;
 using ZalbeRia.TechMobile.Core.DomainEntities;
+using ZalbeRia.TechMobile.Core.Messages;
 using MvxCommand = MvvmCross.Core.ViewModels.MvxCommand;
 using IMvxCommand = MvvmCross.Core.ViewModels.IMvxCommand;
 

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using ZalbeRia.TechMobile.Core.Contracts.Dtos;
 using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Localization;
 using ZalbeRia.TechMobile.Core.Services;
+using ZalbeRia.TechMobile.Core.ViewModels.WorkOrders;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Plugins.Messenger;
 using MvvmCross.Platform;

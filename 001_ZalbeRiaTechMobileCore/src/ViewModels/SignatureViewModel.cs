@@ -10,6 +10,7 @@ using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using MvvmCross.Plugins.Messenger;
 using ZalbeRia.TechMobile.Core.Platform;
+using ZalbeRia.TechMobile.Core.Messages;
 namespace ZalbeRia.TechMobile.Core.ViewModels
 {
     public class SignatureViewModel : ExpirableViewModel

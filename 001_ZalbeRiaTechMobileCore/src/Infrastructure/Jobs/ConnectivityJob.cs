@@ -6,6 +6,7 @@ using MvvmCross.Platform;
 using MvvmCross.Plugins.Messenger;
 using System;
 using System.Threading;
+using ZalbeRia.TechMobile.Core.Data;
 
 namespace ZalbeRia.TechMobile.Core.Infrastructure.Jobs
 {

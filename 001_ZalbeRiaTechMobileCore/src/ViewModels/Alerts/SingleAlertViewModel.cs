@@ -1,8 +1,10 @@
 using MvvmCross.Core.ViewModels;
 using ZalbeRia.TechMobile.Core.AppEntities;
+using ZalbeRia.TechMobile.Core.Contracts.Messages.Requests;
 using ZalbeRia.TechMobile.Core.Contracts.Messages.Responses;
 using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.DomainEntities;
+using ZalbeRia.TechMobile.Core.Messages;
 using ZalbeRia.TechMobile.Core.Services;
 
 namespace ZalbeRia.TechMobile.Core.ViewModels.Alerts

@@ -1,7 +1,9 @@
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Domain;
+using ZalbeRia.TechMobile.Core.Messages;
 using ZalbeRia.TechMobile.Core.Services;
 using ZalbeRia.TechMobile.Core.ViewModels.Alerts;
+using ZalbeRia.TechMobile.Core.ViewModels.WorkOrders;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using Newtonsoft.Json;

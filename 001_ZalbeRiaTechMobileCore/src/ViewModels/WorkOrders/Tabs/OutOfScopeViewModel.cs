@@ -1,5 +1,6 @@
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Localization;
+using ZalbeRia.TechMobile.Core.Messages;
 using ZalbeRia.TechMobile.Core.Platform;
 using ZalbeRia.TechMobile.Core.Services;
 using ZalbeRia.TechMobile.Core.ViewModels.Alerts;

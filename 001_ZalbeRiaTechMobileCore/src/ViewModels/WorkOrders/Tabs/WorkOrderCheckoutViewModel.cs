@@ -2,14 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using ZalbeRia.TechMobile.Core.Data;
 using MvvmCross.Platform;
 using Newtonsoft.Json;
 
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Domain;
 using ZalbeRia.TechMobile.Core.Localization;
+using ZalbeRia.TechMobile.Core.Messages;
 using ZalbeRia.TechMobile.Core.Platform;
 using ZalbeRia.TechMobile.Core.Services;
+using ZalbeRia.TechMobile.Core.ViewModels.WorkOrders;
 
 namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
 {

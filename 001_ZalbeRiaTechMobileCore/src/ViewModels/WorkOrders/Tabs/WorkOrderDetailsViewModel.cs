@@ -9,6 +9,7 @@ using ZalbeRia.TechMobile.Core.Localization;
 using ZalbeRia.TechMobile.Core.Messages;
 using ZalbeRia.TechMobile.Core.Platform;
 using ZalbeRia.TechMobile.Core.Services;
+using ZalbeRia.TechMobile.Core.ViewModels.WorkOrders;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using System.Globalization;

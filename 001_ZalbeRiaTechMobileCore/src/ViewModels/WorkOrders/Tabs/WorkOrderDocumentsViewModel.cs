@@ -2,6 +2,7 @@ using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Messages;
 using ZalbeRia.TechMobile.Core.Services;
 using ZalbeRia.TechMobile.Core.ViewModels.Alerts;
+using ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using System.Collections.Generic;
