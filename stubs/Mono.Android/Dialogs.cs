@@ -166,33 +166,18 @@ namespace Android.App
         Horizontal = 1,
     }
 
-    /// <summary>While one is showing the phone is not idle.</summary>
+    /// <summary>While one is showing the phone is not idle. The screen shows no progress, so the values are not kept.</summary>
     public class ProgressDialog : AlertDialog
     {
-        bool _indeterminate;
-        int _progress;
-        ProgressDialogStyle _style;
-
         public ProgressDialog(Context context) : base(context) { }
 
-        public bool Indeterminate { get => _indeterminate; set { _indeterminate = value; Refresh(); } }
+        public bool Indeterminate { set { } }
 
-        public int Progress { get => _progress; set { _progress = value; Refresh(); } }
+        public int Progress { set { } }
 
-        public int Max { get; set; } = 100;
+        public void SetProgressStyle(ProgressDialogStyle style) { }
 
-        public void SetProgressStyle(ProgressDialogStyle style)
-        {
-            _style = style;
-            Refresh();
-        }
-
-        internal override View ProgressView() => new ProgressBar(Context)
-        {
-            Indeterminate = _indeterminate || _style == ProgressDialogStyle.Spinner,
-            Progress = _progress,
-            Max = Max
-        };
+        internal override View ProgressView() => new ProgressBar(Context);
     }
 
     [Flags]

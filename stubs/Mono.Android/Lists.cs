@@ -15,8 +15,6 @@ namespace Android.Database
     public abstract class DataSetObserver : Java.Lang.Object
     {
         public virtual void OnChanged() { }
-
-        public virtual void OnInvalidated() { }
     }
 }
 
@@ -164,8 +162,6 @@ namespace Android.Widget
             public Watcher(AdapterView owner) { _owner = owner; }
 
             public override void OnChanged() => _owner.MarkDirty();
-
-            public override void OnInvalidated() => _owner.MarkDirty();
         }
 
         public class ItemClickEventArgs : EventArgs
@@ -238,8 +234,6 @@ namespace Android.Widget
 
         public event EventHandler<ChildClickEventArgs> ChildClick;
         public event EventHandler<GroupClickEventArgs> GroupClick;
-
-        public IExpandableListAdapter ExpandableListAdapter => _adapter;
 
         public virtual void SetAdapter(IExpandableListAdapter adapter)
         {

@@ -184,10 +184,6 @@ namespace Android.Widget
         public ProgressBar(Context context) : base(context) { }
 
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
-
-        public bool Indeterminate { get; set; }
-        public int Progress { get; set; }
-        public int Max { get; set; } = 100;
     }
 
     public class FrameLayout : ViewGroup

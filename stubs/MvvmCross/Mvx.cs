@@ -26,8 +26,6 @@ namespace MvvmCross.Platform
             lock (Gate) return Resolvers.TryGetValue(type, out var resolver) ? resolver : null;
         }
 
-        public static bool CanResolve<T>() where T : class => CanResolve(typeof(T));
-
         public static bool CanResolve(Type type) => Resolver(type) != null;
 
         public static T Resolve<T>() where T : class => (T)Resolve(typeof(T));
@@ -57,13 +55,6 @@ namespace MvvmCross.Platform
             => RegisterSingleton(typeof(TInterface), theObject);
 
         public static void RegisterSingleton(Type tInterface, object theObject) => Register(tInterface, () => theObject);
-
-        /// <summary>The factory runs once, on the first resolve.</summary>
-        public static void RegisterSingleton<TInterface>(Func<TInterface> theConstructor) where TInterface : class
-        {
-            var lazy = new Lazy<TInterface>(theConstructor);
-            Register(typeof(TInterface), () => lazy.Value);
-        }
 
         /// <summary>Builds TType at once, so its dependencies must already be registered.</summary>
         public static void ConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface

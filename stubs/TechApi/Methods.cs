@@ -24,7 +24,6 @@ namespace TechApi
     public class Methods
     {
         static readonly StringComparison Nocase = StringComparison.OrdinalIgnoreCase;
-        static readonly string[] FilterNames = { "Today", "Pending Confirmations", "Pending Acceptance", "All Active", "Payment Pending" };
         readonly State S;
         readonly string _baseUrl;
 
@@ -205,22 +204,16 @@ namespace TechApi
         {
             var t = Auth(p);
             var now = DateTime.Now;
-            var filter = Str(p, "Filter");
-            if (!string.IsNullOrEmpty(filter) && !FilterNames.Contains(filter)) throw new RpcFault(-32602, $"Filter '{filter}' is not known.");
-            var range = Obj(p, "DateRange");
-            DateTime? from = Day(Str(range, "StartDate")), to = Day(Str(range, "EndDate"))?.AddDays(1);
-            return new JArray(S.WorkOrders.Where(w => w.TechID == t.TechID).Select(w => (w, f: w.Filters(now)))
-                .Where(x => x.f != "" && (string.IsNullOrEmpty(filter) || x.f.Split(',').Contains(filter))
-                    && (from == null || x.w.ServiceDate >= from) && (to == null || x.w.ServiceDate < to))
-                .OrderBy(x => x.w.ServiceDate).ThenBy(x => x.w.WorkOrderID)
-                .Select(x => Digest(x.w, now)));
+            return new JArray(S.WorkOrders.Where(w => w.TechID == t.TechID && w.Filters(now) != "")
+                .OrderBy(w => w.ServiceDate).ThenBy(w => w.WorkOrderID)
+                .Select(Digest));
         }
 
         public JToken GetWorkOrderDetail(JObject p)
         {
             var w = Own(Auth(p), Str(p, "ReferenceID"));
             var now = DateTime.Now;
-            var o = Digest(w, now);
+            var o = Digest(w);
             o["StartServiceDate"] = State.Format(w.StartServiceDate);
             o["EndServiceDate"] = State.Format(w.EndServiceDate);
             o["OnsiteDurationMinutes"] = w.OnsiteMinutes(now);
@@ -394,7 +387,6 @@ namespace TechApi
         static JObject Obj(JObject o, string name) => o?.GetValue(name, Nocase) as JObject;
         static JArray Arr(JObject o, string name) => o?.GetValue(name, Nocase) as JArray ?? new JArray();
         static JObject Res(string response, string details) => new JObject { ["Response"] = response, ["ResponseDetails"] = details };
-        static DateTime? Day(string s) => string.IsNullOrEmpty(s) ? null : DateTime.ParseExact(s, "MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
         Tech Verify(JObject p)
         {
@@ -426,7 +418,7 @@ namespace TechApi
             .Select(f => WebUtility.HtmlDecode((string)f["Label"]))
             .Where(label => !values.OfType<JObject>().Any(v => string.Equals(WebUtility.HtmlDecode((string)v["Key"]), label, Nocase) && !string.IsNullOrEmpty((string)v["Value"]))));
 
-        JObject Digest(WorkOrder w, DateTime now)
+        JObject Digest(WorkOrder w)
         {
             var o = new JObject(w.Info.Select(kv => new JProperty(kv.Key, kv.Value.DeepClone())));
             double Rate(string name) => (double?)o[name] ?? 0;
@@ -447,8 +439,6 @@ namespace TechApi
             o["LatestServiceDate"] = State.Format(w.LatestServiceDate);
             o["ExpectedDurationMinutes"] = w.ExpectedDurationMinutes;
             o["EstimatedPay"] = Math.Round(Rate("PayRateFlat") + Rate("PayRateTrip") + Rate("PayRateHourly") * w.ExpectedDurationMinutes / 60, 2);
-            o["Filters"] = w.Filters(now);
-            o["ConfirmationGroup"] = w.ConfirmationGroup(now);
             return o;
         }
     }

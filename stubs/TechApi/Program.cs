@@ -110,7 +110,7 @@ namespace TechApi
             JToken request;
             try { request = JToken.ReadFrom(new JsonTextReader(new StringReader(text)) { DateParseHandling = DateParseHandling.None }); }
             catch (JsonException e) { return Reply(JValue.CreateNull(), "error", new JObject { ["code"] = -32700, ["message"] = "The request is not valid JSON: " + e.Message }); }
-            return request is JArray batch ? new JArray(batch.Select(Call)) : Call(request);
+            return Call(request);
         }
 
         JObject Call(JToken request)

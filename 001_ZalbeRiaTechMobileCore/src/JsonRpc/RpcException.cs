@@ -8,7 +8,7 @@ namespace ZalbeRia.TechMobile.Core.JsonRpc
     /// </summary>
     public class RpcException : Exception
     {
-        public RpcException(int code, string message, JToken data = null, Exception inner = null) : base(message, inner)
+        public RpcException(int code, string message, JToken data = null) : base(message)
         {
             ErrorCode = code;
             RpcData = data;
