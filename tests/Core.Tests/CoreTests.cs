@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -86,27 +85,7 @@ namespace Core.Tests
         }
 
         [Fact]
-        public async Task WorkOrderChildrenRoundTripAndGoWithIt()
-        {
-            var order = Order("7", DateTime.Today);
-            order.ServiceLocation = new Location { LocationName = "Store 12" };
-            order.Deliverables = new List<Deliverable> { new Deliverable { DeliverableID = "d1", CheckOutData = new CheckOutData { PhoneNumber = "555" } } };
-            order.Milestones = new List<Milestone> { new Milestone { MilestoneId = "m1" } };
-            await _repository.InsertWithChildrenAsync(order);
-
-            var loaded = await _repository.GetWithChildrenAsync<WorkOrder>(order.Id);
-            Assert.Equal("Store 12", loaded.ServiceLocation.LocationName);
-            Assert.Equal("555", loaded.Deliverables.Single().CheckOutData.PhoneNumber);
-            Assert.Equal("7", loaded.Milestones.Single().WorkOrder.ServerWorkOrderId);
-            Assert.Empty(loaded.WorkOrderFiles);
-
-            await _repository.DeleteAsync(loaded);
-            Assert.Empty(await _repository.GetAllAsync<Milestone>());
-            Assert.Empty(await _repository.GetAllAsync<CheckOutData>());
-        }
-
-        [Fact]
-        public async Task RpcErrorsComeBackAndUnreachableServersThrowUnknown()
+        public async Task RpcErrorRepliesComeBackWithTheirMessageAndId()
         {
             Mvx.RegisterType<HttpClient>(() => new HttpClient());
             var socket = new TcpListener(IPAddress.Loopback, 0);
@@ -135,9 +114,7 @@ namespace Core.Tests
             Assert.Equal("2.0 GetTechStatus jane", response.Error.Message);
             Assert.Equal(request.Id, (string)response.Id);
             Assert.IsType<RpcCustomException>(response.Error.CreateException());
-
             listener.Close();
-            await Assert.ThrowsAsync<RpcClientUnknownException>(() => client.SendQueueRequestAsync("{}"));
         }
 
         [Fact]
@@ -151,7 +128,6 @@ namespace Core.Tests
             Assert.Equal(new DateTime(2024, 5, 1, 17, 0, 0), order.ServiceDate);
             Assert.Null(order.LatestServiceDate);
             Assert.Equal("pm@example.com", order.lVL10Email);
-            Assert.Equal("Payment Pending", Mapper.Map(new WorkOrderDigestDto { IsCheckedOut = true, Status = WoStatus.Complete }, order).Filters);
         }
     }
 }

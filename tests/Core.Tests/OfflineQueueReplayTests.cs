@@ -17,7 +17,6 @@ using ZalbeRia.TechMobile.Core.Contracts.Messages.Requests;
 using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Infrastructure.Logging;
-using ZalbeRia.TechMobile.Core.JsonRpc;
 using ZalbeRia.TechMobile.Core.Services;
 using ZalbeRia.TechMobile.Core.Services.Interfaces;
 using ZalbeRia.TechMobile.Core.Services.Offline;

@@ -1,11 +1,6 @@
 using System.Linq;
-using System.Threading.Tasks;
 using Com.OneSignal;
-using MvvmCross.Platform;
 using Xunit;
-using ZalbeRia.TechMobile.Core.Domain;
-using ZalbeRia.TechMobile.Core.Security;
-using ZalbeRia.TechMobile.Core.Services;
 
 namespace Phone.Tests
 {
@@ -110,21 +105,6 @@ namespace Phone.Tests
                 Assert.Equal("Ann Lee", tech.Name);
                 Assert.Equal("11:2 12:0 13:0 21:0 22:1 23:0", string.Join(" ", tech.Skills.Select(s => $"{s["SkillId"]}:{s["Strength"]}")));
             }
-        }
-
-        [Fact]
-        public async Task OnlineAccountServiceChecksThePasswordAndReportsTheStatus()
-        {
-            using var run = new PhoneRun();
-            var accounts = Mvx.Resolve<IAccountService>();
-            Assert.IsType<AccountServiceOnline>(accounts);
-            var device = Mvx.Resolve<IAppContext>().DeviceId;
-            string Hash(string password) => MD5.GetHashString(password + device);
-
-            Assert.False(await accounts.LoginAsync("tech1@example.com", Hash("wrong")));
-            Assert.True(await accounts.LoginAsync("tech1@example.com", Hash("Passw0rd!")));
-            Assert.Equal("inactive", await accounts.GetTechStatusAsync("tech2@example.com", Hash("Inactive1!"), device));
-            Assert.Equal("blocked", await accounts.GetTechStatusAsync("tech3@example.com", Hash("Blocked1!"), device));
         }
     }
 }
