@@ -46,7 +46,10 @@ namespace ZalbeRia.TechMobile.AndroidPhone
                     ViewModel.Accept(stream.ToArray());
                 }
             }
-            else ViewModel.Accept(null);
+            else
+            {
+                ViewModel.Accept(null);
+            }
         }
     }
 

@@ -1,5 +1,6 @@
 using SQLite.Net.Attributes;
 using System;
+using ZalbeRia.TechMobile.Core.Extensions;
 
 namespace ZalbeRia.TechMobile.Core.DomainEntities
 {

@@ -1,6 +1,3 @@
-// The callers of these extensions (services, view models, entities) name no Extensions namespace.
-global using ZalbeRia.TechMobile.Core.Extensions;
-
 using System.Collections.Generic;
 
 namespace ZalbeRia.TechMobile.Core.Extensions

@@ -14,6 +14,7 @@ using ZalbeRia.TechMobile.Core.Contracts.Messages.Responses;
 using System.Threading;
 using ZalbeRia.TechMobile.Core.Messages;
 using MvvmCross.Plugins.Messenger;
+using ZalbeRia.TechMobile.Core.Extensions;
 
 namespace ZalbeRia.TechMobile.Core.Services
 {

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using ZalbeRia.TechMobile.Core.DomainEntities;
+using ZalbeRia.TechMobile.Core.Extensions;
 using ZalbeRia.TechMobile.Core.JsonRpc;
 using ZalbeRia.TechMobile.Core.Localization;
 using ZalbeRia.TechMobile.Core.Messages;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -24,7 +25,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
         private readonly Activity _context;
         private Dictionary<string, List<Milestone>> _dictionary;
         private List<string> _listDataHeader;
-        private System.Collections.IEnumerable _grouped;
+        private IEnumerable _grouped;
 
         public WorkOrderMilestonesListAdapter(Activity context, IMvxAndroidBindingContext bindingContext) : base(context, bindingContext)
         {

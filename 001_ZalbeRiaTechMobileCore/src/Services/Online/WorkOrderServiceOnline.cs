@@ -15,6 +15,7 @@ using ZalbeRia.TechMobile.Core.Contracts.Messages.Responses;
 using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.Domain;
 using ZalbeRia.TechMobile.Core.DomainEntities;
+using ZalbeRia.TechMobile.Core.Extensions;
 using ZalbeRia.TechMobile.Core.Messages;
 
 namespace ZalbeRia.TechMobile.Core.Services.Online
