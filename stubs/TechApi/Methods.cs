@@ -126,7 +126,7 @@ namespace TechApi
         {
             var profile = Obj(p, "TechnicianProfile") ?? throw new RpcFault(-32602, "TechnicianProfile is missing.");
             var email = Str(profile, "EmailAddress")?.Trim() ?? "";
-            if (!Regex.IsMatch(email, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$")) return Res("Error", $"Error: '{email}' is not a valid e-mail address.");
+            if (!Regex.IsMatch(email, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$")) return Res("Error", $"Error: '{email}' is not a valid e-mail address.");
             if (S.TechByEmail(email) != null) return Res("Error", $"Error: {email} is already registered.");
             if (string.IsNullOrWhiteSpace(Str(profile, "FirstName")) || string.IsNullOrWhiteSpace(Str(profile, "LastName")))
                 return Res("Error", "Error: first and last name are required.");

@@ -82,8 +82,8 @@ namespace Phone.Tests
         {
             using var run = new PhoneRun();
             Assert.Contains("\"Please enter correct email.\"", run.Do("type UserNameEditText new@tech", "click RegisterButton"));
-            var screen = run.Do("dialog OK", "type UserNameEditText new.tech@example.com", "click RegisterButton", "click Next");
-            Assert.Contains("[DemographicsEdittext#1] EditText \"new.tech@example.com\"", screen);
+            var screen = run.Do("dialog OK", "type UserNameEditText new.tech@example.info", "click RegisterButton", "click Next");
+            Assert.Contains("[DemographicsEdittext#1] EditText \"new.tech@example.info\"", screen);
             Assert.Contains("\"Please fill all Fields\"", screen);
             screen = run.Do("dialog Ok", "type DemographicsEdittext#2 Ann", "type DemographicsEdittext#3 Lee",
                 "type DemographicsEdittext#4 2 Elm St", "type DemographicsEdittext#5 Austin", "select DemographicsStatePicker 44",
@@ -101,7 +101,7 @@ namespace Phone.Tests
             Assert.Contains("== LoginView", run.Do("dialog OK"));
             lock (run.Server.State)
             {
-                var tech = run.Server.State.TechByEmail("new.tech@example.com");
+                var tech = run.Server.State.TechByEmail("new.tech@example.info");
                 Assert.Equal("Ann Lee", tech.Name);
                 Assert.Equal("11:2 12:0 13:0 21:0 22:1 23:0", string.Join(" ", tech.Skills.Select(s => $"{s["SkillId"]}:{s["Strength"]}")));
             }

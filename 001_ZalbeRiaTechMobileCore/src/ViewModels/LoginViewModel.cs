@@ -273,7 +273,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 				return;
 			}
 
-			if (!Regex.Match(UserName, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Success)
+			if (!Regex.Match(UserName, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$").Success)
 			{
 				Mvx.Resolve<IUserInteraction>().Alert("Please enter correct email.", title: Translater.T(LocalizeKey.Error));
 				return;
