@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using ZalbeRia.TechMobile.Core.Messages;
@@ -67,7 +68,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 			get { return _goToNextCommand ?? (_goToNextCommand = new MvxCommand(GoToNextScreen)); }
 		}
 
-		void GoToNextScreen()
+		async void GoToNextScreen()
 		{
 			var isError = false;
 			foreach (var i in _list)
@@ -98,12 +99,20 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 				return;
 			}
 
-			SaveDataToDb();
+			try
+			{
+				await SaveDataToDb();
+			}
+			catch (Exception exception)
+			{
+				Messenger.Publish(new InfoMessage(Localization.Translater.T(Localization.LocalizeKey.Error), exception.Message));
+				return;
+			}
 
 			ShowViewModel<SkillsViewModel>();
 		}
 
-		async void SaveDataToDb()
+		async Task SaveDataToDb()
 		{
 			var existingUser = await _repository.GetAsync<User>(x => x.Email == _email);
 			var user = existingUser ?? new User();
