@@ -27,6 +27,7 @@ namespace Phone.Tests
             Assert.Contains("TextView \"Supplemental\"", tab);
             Assert.Contains("Please fill in both the name and the description.", run.Do("click AddNewButt", "dialog OK"));
             Assert.Contains("[celldeliverableTitleLabel#3] TextView \"Extra\"", run.Do("dialog OK", "dialog type 1 Extra", "dialog type 2 Back room", "dialog OK"));
+            Assert.DoesNotContain("-- dialog", run.Do("click AddNewButt", "dialog type 1 Spare", "dialog Cancel"));
 
             run.Do("item WorkOrderTasksListView 1 1", "click ib_menu", Photo(run));
             Assert.Contains("[imageView] ImageView (picture)", run.Do("dialog Camera"));
@@ -47,7 +48,10 @@ namespace Phone.Tests
             Assert.Contains("== SignatureView", run.Do("dialog OK", "type ElementValue#1 RS-9", "type ElementValue#2 Yes", "click SubmitButton"));
             Assert.Contains("Your signature is required.", run.Do("click ButtonSignatureAccept"));
 
-            Assert.Contains("== WorkOrderTabsView", run.Do("dialog OK", "sign signature_pad", "click ButtonSignatureAccept"));
+            Wo(run, "100101").IsAccepted = false;
+            Assert.Contains("Work order 100101 is not accepted.", run.Do("dialog OK", "sign signature_pad", "click ButtonSignatureAccept"));
+            Wo(run, "100101").IsAccepted = true;
+            Assert.Contains("== WorkOrderTabsView", run.Do("dialog OK", "click ButtonSignatureAccept"));
             Assert.Contains("RS-9", D(run, "5002").FormValues.ToString());
             Assert.Contains(Wo(run, "100101").Files, f => f.FileComment == "Signature Capture");
         }
@@ -66,7 +70,12 @@ namespace Phone.Tests
             Wo(run, "100101").IsAccepted = true;
             Assert.Equal("Pending", D(run, "5001").Status);
 
-            run.Do("back", "click SubmitButton");
+            var sessions = run.Server.State.Sessions.ToList();
+            run.Do("back");
+            lock (run.Server.State) run.Server.State.Sessions.Clear();
+            Assert.Contains("Your session is not valid.", run.Do("click SubmitButton"));
+            lock (run.Server.State) run.Server.State.Sessions.AddRange(sessions);
+            run.Do("dialog OK", "click SubmitButton");
             Assert.Equal("Submitted", D(run, "5001").Status);
         }
     }

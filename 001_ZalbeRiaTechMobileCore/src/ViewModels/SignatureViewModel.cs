@@ -33,8 +33,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
         }
 
         /// <summary>
-        /// If loading fails, _deliverableItem stays null and Accept will then fail when it writes
-        /// to it.
+        /// If loading fails, _deliverableItem stays null and Accept then only closes the screen.
         /// </summary>
         public async void Init(int id)
         {
@@ -63,6 +62,11 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
                 Mvx.Resolve<IUserInteraction>().Alert("Your signature is required.", null, "Attention", "OK");
                 return;
             }
+            if (_deliverableItem == null)
+            {
+                Close(this);
+                return;
+            }
             // The signature is sent as Base64 text in PhotoFormatBase64.
             var content = (signArray != null) ? Convert.ToBase64String(signArray) : "";
             
@@ -70,14 +74,16 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 
             IsBusy = true;
 
-            // A send failure only clears busy. Navigation below still happens.
+            // A send failure is shown and keeps the user here, so the signature can be sent again.
             try
             {
                 await _deliverableService.SendSignature(_deliverableItem);
             }
-            catch(Exception)
+            catch(Exception ex)
             {
                 IsBusy = false;
+                Mvx.Resolve<IUserInteraction>().Alert(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), null, Translater.T(LocalizeKey.Error), "OK");
+                return;
             }
 
             IsBusy = false;

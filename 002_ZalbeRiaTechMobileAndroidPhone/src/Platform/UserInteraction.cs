@@ -217,8 +217,11 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Platform
             }
 
             AlertDialog.Builder builder = new AlertDialog.Builder(this.CurrentActivity);
-            // Cancel does nothing, so the returned task completes only on OK.
-            builder.SetNegativeButton(cancelButton, delegate (object senderAlert, DialogClickEventArgs args) { });
+            // Cancel completes the task with Ok false.
+            builder.SetNegativeButton(cancelButton, delegate (object senderAlert, DialogClickEventArgs args)
+            {
+                t.SetResult(new DialogFormResponse { Values = keyValue.Select(x => new KeyValuePair<string, string>(x.Key, x.Value())).ToList() });
+            });
             builder.SetPositiveButton(okButton, delegate (object senderAlert, DialogClickEventArgs args)
             {
                 var response = new DialogFormResponse

@@ -27,7 +27,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
         }
 
         private Deliverable _deliverableCheckOutForm;
-        private List<CheckOutFormElement> _fields;
+        private List<CheckOutFormElement> _fields = new List<CheckOutFormElement>();
 
         public List<CheckOutFormElement> Fields
         {
@@ -50,6 +50,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
             }
             catch (Exception ex)
             {
+                Mvx.Resolve<IUserInteraction>().Alert(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), null, Translater.T(LocalizeKey.Error), "OK");
             }
 
             IsBusy = false;
@@ -101,6 +102,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
             catch (Exception ex)
             {
                 IsBusy = false;
+                await Mvx.Resolve<IUserInteraction>().AlertAsync(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), Translater.T(LocalizeKey.Error), "OK");
             }
         }
     }

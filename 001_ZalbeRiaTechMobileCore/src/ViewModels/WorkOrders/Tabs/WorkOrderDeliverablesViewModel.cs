@@ -99,6 +99,9 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
       }
       catch (System.Exception e)
       {
+        Mvx.Resolve<IUserInteraction>().Alert(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, e.Message), null,
+          Translater.T(LocalizeKey.Error));
+        ReloadTableData();
       }
       IsBusy = false;
     }
@@ -150,14 +153,14 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
       };
 
       DialogFormResponse resp = new DialogFormResponse();
-      // Shows the form again until neither field is empty. Leaving the loop does not mean OK was
-      // pressed; resp.Ok is checked below.
+      // Shows the form again until neither field is empty or Cancel is pressed. Leaving the loop
+      // does not mean OK was pressed; resp.Ok is checked below.
       while (true)
       {
         resp = await Mvx.Resolve<IUserInteraction>().ShowDialogForm(requestSupplemental,
           Translater.T(LocalizeKey.AddSupplenentalFormMsg), Translater.T(LocalizeKey.AddSupplenentalFormTitle),
         "OK", "Cancel");
-        if (!resp.Values.Any(a => a.Value == ""))
+        if (!resp.Ok || !resp.Values.Any(a => a.Value == ""))
           break;
         await MvvmCross.Platform.Mvx.Resolve<IUserInteraction>().AlertAsync(Translater.T(LocalizeKey.AddSupplenentalAlert),
           Localization.Translater.T(LocalizeKey.Message));
@@ -185,6 +188,8 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
         }
         catch (System.Exception e)
         {
+          Mvx.Resolve<IUserInteraction>().Alert(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, e.Message), null,
+            Translater.T(LocalizeKey.Error));
         }
       }
     }
