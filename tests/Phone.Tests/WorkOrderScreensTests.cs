@@ -67,7 +67,10 @@ namespace Phone.Tests
         {
             using var run = SignedIn(free102: true);
             Open(run, "100106");
-            Assert.Contains("-- dialog \"Check In\"", run.Do("click Check In"));
+            Wo(run, "100106").IsAccepted = false;
+            Assert.Contains("work order 100106 cannot be checked in", run.Do("click Check In", "dialog OK"));
+            Wo(run, "100106").IsAccepted = true;
+            Assert.Contains("-- dialog \"Check In\"", run.Do("dialog OK", "click Check In"));
             var checkedIn = run.Do("dialog OK");
 
             Assert.Matches($"ItemValue#11. TextView \".+{Wo(run, "100106").StartServiceDate:mm:ss}", checkedIn);
@@ -159,7 +162,10 @@ namespace Phone.Tests
             Assert.Contains("Please fill all required fields.", run.Do("click Check Out", "click SubmitButton"));
 
             run.Do("dialog OK", "type ElementValue#1 Swapped printer", "type ElementValue#2 Clean");
-            Assert.Contains("The check-out form was submitted successfully.", run.Do("click SubmitButton"));
+            Wo(run, "100102").IsCheckedIn = false;
+            Assert.Contains("work order 100102 is not checked in.", run.Do("click SubmitButton"));
+            Wo(run, "100102").IsCheckedIn = true;
+            Assert.Contains("The check-out form was submitted successfully.", run.Do("dialog OK", "click SubmitButton"));
             Assert.Contains("== MainMenuRootView", run.Do("dialog OK"));
             var wo = Wo(run, "100102");
             Assert.True(wo.IsCheckedOut);

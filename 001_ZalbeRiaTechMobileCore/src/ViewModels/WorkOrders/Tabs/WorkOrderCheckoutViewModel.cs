@@ -88,8 +88,9 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
                 ScreenTitle = form.Title;
                 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Mvx.Resolve<IUserInteraction>().Alert(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), null, Translater.T(LocalizeKey.Error), "OK");
             }
             IsBusy = false;
         }
@@ -120,9 +121,10 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
 
                 ShowViewModel<MainMenuRootViewModel>();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 IsBusy = false;
+                await Mvx.Resolve<IUserInteraction>().AlertAsync(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), Translater.T(LocalizeKey.Error), "OK");
             }
         }
         #endregion

@@ -69,8 +69,9 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
             {
                 Mvx.Resolve<IUserInteraction>().ShowToast(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, Translater.T(LocalizeKey.ConnectivityProblem)));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Mvx.Resolve<IUserInteraction>().Alert(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), null, Translater.T(LocalizeKey.Error), "OK");
             }
 
             IsBusy = false;
@@ -278,6 +279,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
         private string CreateNavigationData()
         {
             var location = _workOrder.ServiceLocation;
+            if (location == null) return null;
             var fields = new List<string>
             {
                 location.LocationAddress1,
@@ -361,9 +363,10 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
                 IsBusy = false;
                 await Mvx.Resolve<IUserInteraction>().AlertAsync(e.Message, Translater.T(LocalizeKey.Error), "OK");
             }
-            catch
+            catch (Exception ex)
             {
-
+                IsBusy = false;
+                await Mvx.Resolve<IUserInteraction>().AlertAsync(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), Translater.T(LocalizeKey.Error), "OK");
             }
 
             IsNeedReload = true;
@@ -401,8 +404,9 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
             {
                 Mvx.Resolve<IUserInteraction>().Alert(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, e.Message), null, Translater.T(LocalizeKey.Error), "OK");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Mvx.Resolve<IUserInteraction>().Alert(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), null, Translater.T(LocalizeKey.Error), "OK");
             }
 
             IsBusy = false;
@@ -467,9 +471,10 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
                 IsBusy = false;
                 await Mvx.Resolve<IUserInteraction>().AlertAsync(e.Message, Translater.T(LocalizeKey.Error), "OK");
             }
-            catch
+            catch (Exception ex)
             {
-
+                IsBusy = false;
+                await Mvx.Resolve<IUserInteraction>().AlertAsync(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), Translater.T(LocalizeKey.Error), "OK");
             }
 
             IsNeedReload = true;
@@ -527,9 +532,9 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
                 _workOrder = await _workOrderService.CheckInWorkOrder(_workOrder.ServerWorkOrderId);
                 GenTableData();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Mvx.Resolve<IUserInteraction>().Alert(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), null, Translater.T(LocalizeKey.Error), "OK");
             }
 
             IsNeedReload = true;
@@ -582,9 +587,9 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
                     ShowViewModel<WorkOrderCheckoutViewModel>();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Mvx.Resolve<IUserInteraction>().Alert(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), null, Translater.T(LocalizeKey.Error), "OK");
             }
 
             IsNeedReload = true;

@@ -1,4 +1,5 @@
 using ZalbeRia.TechMobile.Core.DomainEntities;
+using ZalbeRia.TechMobile.Core.Localization;
 using ZalbeRia.TechMobile.Core.Messages;
 using ZalbeRia.TechMobile.Core.Services;
 using ZalbeRia.TechMobile.Core.ViewModels.Alerts;
@@ -62,6 +63,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
             }
             catch (Exception ex)
             {
+                Mvx.Resolve<IUserInteraction>().Alert(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), null, Translater.T(LocalizeKey.Error), "OK");
             }
             IsBusy = false;
         }

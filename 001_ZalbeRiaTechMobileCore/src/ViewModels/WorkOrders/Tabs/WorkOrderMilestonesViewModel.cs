@@ -1,6 +1,8 @@
 using MvvmCross.Core.ViewModels;
 using System.Collections.Generic;
 using ZalbeRia.TechMobile.Core.DomainEntities;
+using ZalbeRia.TechMobile.Core.Localization;
+using ZalbeRia.TechMobile.Core.Platform;
 using ZalbeRia.TechMobile.Core.Services;
 using ZalbeRia.TechMobile.Core.ViewModels.Alerts;
 using MvvmCross.Platform;
@@ -66,7 +68,8 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
       }
       catch (System.Exception e)
       {
-
+        Mvx.Resolve<IUserInteraction>().Alert(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, e.Message), null,
+          Translater.T(LocalizeKey.Error));
       }
       IsBusy = false;
     }
