@@ -62,7 +62,9 @@ namespace Phone.Tests
                 Assert.Equal(new[] { "1001" }, run.Server.State.Messages.Single(m => m.MessageId == "78").AckedBy);
                 Assert.Empty(run.Server.State.Messages.Single(m => m.MessageId == "79").AckedBy);
             }
-            Assert.Contains("\"Messages (3)\"", run.Do("back"));
+            lock (run.Server.State) run.Server.State.Messages.RemoveAll(m => m.MessageId == "80");
+            Assert.Contains("Message #80 was not acknowledged", run.Do("longitem listView 1", "dialog OK"));
+            Assert.Contains("\"Messages (2)\"", run.Do("dialog OK", "back"));
         }
 
         [Fact]

@@ -100,6 +100,9 @@ namespace Phone.Tests
             Assert.DoesNotContain("100104", list);
             Assert.Contains("\"Appointment Confirmation (1)\"", list);
             Assert.Contains("[pending_confirmations_is_confirmed] CheckBox \"\" (checked)", list);
+
+            lock (run.Server.State) run.Server.State.WorkOrder("100105").TechID = "1002";
+            Assert.Contains("Work order 100105 was not found.", run.Do("click btnSubmitPendingConfirmations", "dialog OK"));
         }
 
         [Fact]

@@ -126,9 +126,10 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 			IsBusy = true;
             try
             {
-                // The acknowledgement runs after the delete whether or not it succeeded; its own
-                // task is not awaited, so its errors are not caught here.
-                await MessagingService.DeleteAsync(message).ContinueWith(task => MessagingService.AckMessageAsync(message));
+                // The acknowledgement runs only once the delete succeeded; the errors of both are
+                // caught here.
+                await MessagingService.DeleteAsync(message);
+                await MessagingService.AckMessageAsync(message);
             }
             catch (Exception ex)
             {

@@ -77,9 +77,10 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
                     IsBusy = false;
                     await Mvx.Resolve<IUserInteraction>().AlertAsync(ex.Message, Translater.T(LocalizeKey.Error), "OK");
                 }
-				catch
+				catch (System.Exception ex)
 				{
-					// ignored
+					IsBusy = false;
+					await Mvx.Resolve<IUserInteraction>().AlertAsync(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), Translater.T(LocalizeKey.Error), "OK");
 				}
 			}
 
@@ -90,6 +91,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 				// enumerated, and changing it inside the loop would throw.
 				SelectedOrders.Remove(o);
 			}
+			SubmitButtonEnabled = SelectedOrders.Count > 0;
 
 			// The outline is reloaded so that confirmed orders drop out of the list.
 			UpdateWorkOrders();

@@ -271,8 +271,9 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 	        {
 		        Mvx.Resolve<IUserInteraction>().ShowToast(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, Translater.T(LocalizeKey.ConnectivityProblem)), ToastType.Warning);
 	        }
-	        catch (Exception)
+	        catch (Exception ex)
 	        {
+		        Mvx.Resolve<IUserInteraction>().ShowToast(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), ToastType.Warning);
 	        }
 
 		}
@@ -336,10 +337,10 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 						IsBusy = false;
 						GetData();
 
-						// Leaving here skips Op.Out, so that call only pairs with Op.In when the
-						// background task is started.
+						// Each way out of here pairs Op.In with an Op.Out.
 						if (AppContext.IsBackgroundSyncStarted)
 						{
+							Op.Out();
 							break;
 						}
 
@@ -350,6 +351,8 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 					catch (Exception ex)
 					{
 					    IsBusy = false;
+					    Op.Out();
+					    Mvx.Resolve<IUserInteraction>().ShowToast(Translater.T(LocalizeKey.AnErrorHasOccurredTemplate, ex.Message), ToastType.Warning);
 					}
 					break;
                 case Logs:
