@@ -17,6 +17,16 @@ namespace Phone.Tests
 
         static TechApi.Deliverable D(PhoneRun run, string id) => Wo(run, "100101").Deliverables.Single(d => d.DeliverableID == id);
 
+        /// <summary>Runs the command while the back end knows no session, as when the sign-in has expired.</summary>
+        static string SessionLost(PhoneRun run, string command)
+        {
+            var sessions = run.Server.State.Sessions.ToList();
+            lock (run.Server.State) run.Server.State.Sessions.Clear();
+            var screen = run.Do(command);
+            lock (run.Server.State) run.Server.State.Sessions.AddRange(sessions);
+            return screen;
+        }
+
         [Fact]
         public void SectionsAddASupplementalAndAPhotoIsSentWithItsComment()
         {
@@ -45,7 +55,9 @@ namespace Phone.Tests
             Open(run, "100101");
             run.Do("tab 4", "item WorkOrderTasksListView 1 2");
             Assert.Contains("All required fields must be entered.", run.Do("click SubmitButton"));
-            Assert.Contains("== SignatureView", run.Do("dialog OK", "type ElementValue#1 RS-9", "type ElementValue#2 Yes", "click SubmitButton"));
+            run.Do("dialog OK", "type ElementValue#1 RS-9", "type ElementValue#2 Yes");
+            Assert.Contains("Your session is not valid.", SessionLost(run, "click SubmitButton"));
+            Assert.Contains("== SignatureView", run.Do("dialog OK", "click SubmitButton"));
             Assert.Contains("Your signature is required.", run.Do("click ButtonSignatureAccept"));
 
             Wo(run, "100101").IsAccepted = false;
@@ -70,11 +82,8 @@ namespace Phone.Tests
             Wo(run, "100101").IsAccepted = true;
             Assert.Equal("Pending", D(run, "5001").Status);
 
-            var sessions = run.Server.State.Sessions.ToList();
             run.Do("back");
-            lock (run.Server.State) run.Server.State.Sessions.Clear();
-            Assert.Contains("Your session is not valid.", run.Do("click SubmitButton"));
-            lock (run.Server.State) run.Server.State.Sessions.AddRange(sessions);
+            Assert.Contains("Your session is not valid.", SessionLost(run, "click SubmitButton"));
             run.Do("dialog OK", "click SubmitButton");
             Assert.Equal("Submitted", D(run, "5001").Status);
         }
