@@ -22,6 +22,7 @@ namespace Android.Content
         public Resources.Theme Theme => Device.Resources.AppTheme;
         public PackageManager PackageManager => Device.PackageManager;
         public string PackageName => Device.PackageManager.PackageName;
+        public Java.IO.File CacheDir => new Java.IO.File(Device.CacheFolder);
 
         public string GetString(int resId) => Resources.GetString(resId);
 

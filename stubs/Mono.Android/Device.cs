@@ -57,7 +57,7 @@ namespace Android.Headless
         internal static PackageManager PackageManager;
         internal static readonly NotificationManager NotificationManager = new NotificationManager();
         internal static readonly InputMethodManager InputMethodManager = new InputMethodManager();
-        internal static string ExternalStorage;
+        internal static string CacheFolder;
 
         /// <summary>What Android.OS.Build.Serial answers (the device id the app signs in with).</summary>
         public static string Serial { get; set; } = "0123456789ABCDEF";
@@ -72,7 +72,7 @@ namespace Android.Headless
 
         /// <summary>
         /// Starts the phone: storage in <paramref name="storageFolder"/> (HOME, so the documents folder is its Documents;
-        /// external storage is its sdcard), resources from <paramref name="resourceFolder"/> (layout/, values/, and the
+        /// the app's cache folder is its cache), resources from <paramref name="resourceFolder"/> (layout/, values/, and the
         /// manifest at ../Properties/AndroidManifest.xml), the app's Resource class from <paramref name="app"/>, then the
         /// activity marked [Activity(MainLauncher = true)] is started on the UI thread. Call RunUntilIdle next.
         /// </summary>
@@ -83,7 +83,7 @@ namespace Android.Headless
             _resourceFolder = resourceFolder;
             Directory.CreateDirectory(Path.Combine(storageFolder, "Documents"));
             System.Environment.SetEnvironmentVariable("HOME", Path.GetFullPath(storageFolder));
-            ExternalStorage = Directory.CreateDirectory(Path.Combine(storageFolder, "sdcard")).FullName;
+            CacheFolder = Directory.CreateDirectory(Path.Combine(storageFolder, "cache")).FullName;
             LoadResources(app);
             var launcher = app.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
                 ?? throw new InvalidOperationException("No activity with MainLauncher = true in " + app.GetName().Name);

@@ -169,9 +169,4 @@ namespace Android.OS
             if (pid == MyPid()) Device.Kill();
         }
     }
-
-    public static class Environment
-    {
-        public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(Device.ExternalStorage);
-    }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Android support libraries the app calls (V4 fragments, ContextCompat, DrawerLayout, V7 AppCompat) on the headless phone.
+// Stand-in for the Android support libraries the app calls (V4 fragments, ContextCompat, FileProvider, DrawerLayout, V7 AppCompat) on the headless phone.
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
@@ -169,6 +169,18 @@ namespace Android.Support.V4.Content
     public static class ContextCompat
     {
         public static int GetColor(Context context, int id) => context.Resources.GetColor(id, null).ToArgb();
+    }
+
+    /// <summary>Content URIs for files under the cache folder, the one root (named "cache") of the app's Resources/xml/file_paths.xml.</summary>
+    public class FileProvider : Java.Lang.Object
+    {
+        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
+        {
+            var relative = System.IO.Path.GetRelativePath(context.CacheDir.AbsolutePath, file.AbsolutePath);
+            if (relative.StartsWith(".."))
+                throw new System.ArgumentException("Failed to find configured root that contains " + file.AbsolutePath);
+            return Android.Net.Uri.Parse("content://" + authority + "/cache/" + string.Join("/", relative.Split('/').Select(System.Uri.EscapeDataString)));
+        }
     }
 }
 

@@ -49,8 +49,8 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views.WorkOrderTabs.Tabs.WorkOrderDoc
 
         void OpenDocument(OpenDocumentMessage message)
         {
-            // The copy goes to shared storage under the file's own name, so a second document with
-            // the same name overwrites the first.
+            // The copy goes to the app's own cache folder under the file's own name, so a second
+            // document with the same name overwrites the first.
             var externalPath = CopyToExternalStorage(message);
             var uri = CreateFileUri(externalPath);
             var intent = CreateIntent(uri);
@@ -86,16 +86,18 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views.WorkOrderTabs.Tabs.WorkOrderDoc
         private static global::Android.Net.Uri CreateFileUri(string externalPath)
         {
             var saveLocation = new JavaIO.File(externalPath);
-            return global::Android.Net.Uri.FromFile(saveLocation);
+            // A content URI from the app's file provider: the viewer reads the private copy through
+            // the intent's read grant.
+            return global::Android.Support.V4.Content.FileProvider.GetUriForFile(Application.Context, Application.Context.PackageName + ".fileprovider", saveLocation);
         }
 
         private static string CopyToExternalStorage(OpenDocumentMessage message)
         {
             var jIOFile = new JavaIO.File(message.Path);
 
-            // Example: a message path ending in "report.pdf" becomes the storage root plus
+            // Example: a message path ending in "report.pdf" becomes the app's cache folder plus
             // "/report.pdf".
-            var externalPath = global::Android.OS.Environment.ExternalStorageDirectory.Path + "/" + jIOFile.Name;
+            var externalPath = Application.Context.CacheDir.Path + "/" + jIOFile.Name;
 
             // The whole file is read into memory before writing, so very large attachments cost
             // their full size in memory.
