@@ -64,6 +64,10 @@ namespace Android.Content
         Neutral = -3,
     }
 
+    public class ActivityNotFoundException : Exception
+    {
+    }
+
     public class DialogClickEventArgs : EventArgs
     {
         public DialogClickEventArgs(int which) { Which = which; }

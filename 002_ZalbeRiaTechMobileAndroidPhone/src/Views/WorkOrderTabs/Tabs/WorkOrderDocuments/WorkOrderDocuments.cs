@@ -60,9 +60,10 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views.WorkOrderTabs.Tabs.WorkOrderDoc
                 this.StartActivity(Intent.CreateChooser(intent, "Choose an application to open file with"));
                 return;
             }
-            catch (Exception)
+            catch (ActivityNotFoundException)
             {
-                // Reached when no installed app accepts the intent for this file type.
+                // Reached when no installed app accepts the intent for this file type; other
+                // errors go on to the view model, which shows them as an alert.
                 Mvx.Resolve<IUserInteraction>().Alert("You don't have an application to view this document", null, "App not found", "OK");
             }
         }
