@@ -94,6 +94,7 @@ namespace Phone.Tests
             Assert.Contains("[cellmilestoneTitleLabel#3] TextView \"Install result\"", groups);
 
             Assert.Contains("[Switch] Switch", run.Do("item workordermilestonesList 1 2"));
+            Assert.DoesNotContain("(checked)", run.Screen);
             Assert.Contains("[MilestoneValueEditText]", run.Do("back", "item workordermilestonesList 1 1"));
             Assert.Contains("Check In required before Submitting Milestones", run.Do("type MilestoneValueEditText SN-42", "click milestonesSaveButton"));
 

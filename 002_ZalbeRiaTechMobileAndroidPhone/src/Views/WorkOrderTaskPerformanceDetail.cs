@@ -82,9 +82,9 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
                     else if (_milestone.MilestoneType == "checkbox")
                     {
                         _layoutSwith.Visibility = Android.Views.ViewStates.Visible;
-                        // Anything but "0" counts as checked, including null or empty. Setting
+                        // Only "1" counts as checked, so an empty value stays untouched. Setting
                         // Checked here also fires ToggleSwitch, which writes back "1" or "0".
-                        _switch.Checked = _milestone.MilestoneValue != "0";
+                        _switch.Checked = _milestone.MilestoneValue == "1";
                     }
                     else
                     {
