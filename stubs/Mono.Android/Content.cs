@@ -1,4 +1,4 @@
-// Stand-in for Android.Content (+ .PM, .Res) on the headless phone: contexts, intents, package info, resources.
+// Stand-in for Android.Content (+ .PM, .Res) and Android.Provider on the headless phone: contexts, intents, package info, resources, settings.
 using System;
 using System.Collections.Generic;
 using Android.Content.PM;
@@ -23,6 +23,7 @@ namespace Android.Content
         public PackageManager PackageManager => Device.PackageManager;
         public string PackageName => Device.PackageManager.PackageName;
         public Java.IO.File CacheDir => new Java.IO.File(Device.CacheFolder);
+        public ContentResolver ContentResolver { get; } = new ContentResolver();
 
         public string GetString(int resId) => Resources.GetString(resId);
 
@@ -62,6 +63,10 @@ namespace Android.Content
         Positive = -1,
         Negative = -2,
         Neutral = -3,
+    }
+
+    public class ContentResolver : Java.Lang.Object
+    {
     }
 
     public class ActivityNotFoundException : Exception
@@ -204,6 +209,19 @@ namespace Android.Content.Res
 
         public class Theme : Java.Lang.Object
         {
+        }
+    }
+}
+
+namespace Android.Provider
+{
+    public static class Settings
+    {
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+
+            public static string GetString(Android.Content.ContentResolver resolver, string name) => name == AndroidId ? Device.AndroidId : null;
         }
     }
 }

@@ -59,8 +59,8 @@ namespace Android.Headless
         internal static readonly InputMethodManager InputMethodManager = new InputMethodManager();
         internal static string CacheFolder;
 
-        /// <summary>What Android.OS.Build.Serial answers (the device id the app signs in with).</summary>
-        public static string Serial { get; set; } = "0123456789ABCDEF";
+        /// <summary>What Settings.Secure's android_id answers (the device id the app signs in with).</summary>
+        public static string AndroidId { get; set; } = "0123456789ABCDEF";
 
         /// <summary>How long the UI queue, the thread pool and the loading dialogs must stay quiet to count as idle.</summary>
         public static TimeSpan QuietSpell { get; set; } = TimeSpan.FromMilliseconds(200);

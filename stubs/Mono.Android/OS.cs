@@ -1,4 +1,4 @@
-// Stand-in for Android.OS on the headless phone: bundles, the UI thread's looper and queue, handlers, device facts.
+// Stand-in for Android.OS on the headless phone: bundles, the UI thread's looper and queue, handlers, the process.
 using System;
 using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
@@ -153,11 +153,6 @@ namespace Android.OS
             _looper.Enqueue(action, delayMillis);
             return true;
         }
-    }
-
-    public static class Build
-    {
-        public static string Serial => Device.Serial;
     }
 
     public static class Process

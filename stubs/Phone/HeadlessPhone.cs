@@ -42,7 +42,7 @@ namespace Phone
         {
             Environment.SetEnvironmentVariable("TECHAPI_URL", _url);
             SetNetwork(true);
-            ((OneSignalImplementation)OneSignal.Current).PushId = "push-" + Device.Serial;
+            ((OneSignalImplementation)OneSignal.Current).PushId = "push-" + Device.AndroidId;
             AutoMapper.Mapper.Reset(); // a new app process: the app initializes the mapper again
             Device.Boot(typeof(ZalbeRia.TechMobile.AndroidPhone.Setup).Assembly,
                 System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"), _storage);

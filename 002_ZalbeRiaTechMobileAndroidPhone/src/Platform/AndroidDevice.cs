@@ -7,11 +7,12 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Platform
         #region IDevice implementation
 
         /// <summary>
-        /// The hardware serial number reported by the OS is used as the device identifier.
+        /// The Android id from the secure settings (one per device, signing key and user) is used as
+        /// the device identifier.
         /// </summary>
         public string GetUDID()
         {
-            return Android.OS.Build.Serial;
+            return Android.Provider.Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
         }
 
         #endregion
