@@ -76,15 +76,17 @@ namespace ZalbeRia.TechMobile.AndroidPhone
             set
             {
                 _states = value;
-                // A null list throws here. Each branch only hides a view and never shows one, so a
-                // reused row keeps whatever was hidden before.
+                // A null list throws here. Each branch shows one view and hides the other, so a
+                // reused row shows the one its item needs.
                 if (_states.Count > 0)
                 {
                     _demographicsEdittext.Visibility = ViewStates.Gone;
+                    _demographicsStatePicker.Visibility = ViewStates.Visible;
                 }
                 else
                 {
                     _demographicsStatePicker.Visibility = ViewStates.Gone;
+                    _demographicsEdittext.Visibility = ViewStates.Visible;
                 }
             }
         }
