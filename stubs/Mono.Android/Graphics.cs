@@ -246,7 +246,7 @@ namespace Android.Webkit
         public string Data { get; private set; }
         public string MimeType { get; private set; }
 
-        public void LoadData(string data, string mimeType, string encoding)
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
         {
             Data = data;
             MimeType = mimeType;

@@ -80,7 +80,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
                     webView.Visibility = ViewStates.Visible;
                     // Only the web view gets the value here; itemValue keeps its layout text for
                     // Description rows.
-                    webView.LoadData(repItem.Value, "text/html", "UTF-8");
+                    webView.LoadDataWithBaseURL(null, repItem.Value, "text/html", "UTF-8", null);
 
                 }
                 else
