@@ -11,7 +11,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Converters
         {
             // The default is text with all letters capitalised. int, phoneNumber and double all
             // get the numeric keyboard.
-            var result = InputTypes.TextFlagCapCharacters;
+            var result = InputTypes.ClassText | InputTypes.TextFlagCapCharacters;
             if (value == "int" || value == "phoneNumber")
             {
                 result = InputTypes.ClassNumber;
