@@ -29,6 +29,9 @@ namespace ZalbeRia.TechMobile.AndroidPhone.LongRunningTasks
                 case "MainMenuSync":
                     _intent = new Intent(_topActivity, typeof(MainMenuSyncLRT));
                     break;
+
+                default:
+                    return;
             }
 
             // Nothing is started until a known name has been given.
@@ -38,8 +41,9 @@ namespace ZalbeRia.TechMobile.AndroidPhone.LongRunningTasks
 
         public void Stop()
         {
-            // Stops the service from the last Run call. Before any Run, this does nothing.
-            _topActivity?.StopService(_intent);
+            // Stops the service the last known name started. Before any, this does nothing.
+            if (_intent != null)
+                _topActivity.StopService(_intent);
         }
     }
 }
