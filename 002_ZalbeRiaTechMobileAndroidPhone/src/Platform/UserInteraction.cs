@@ -169,6 +169,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Platform
             }
             catch
             {
+                return false;
             }
             return true;
         }
