@@ -247,7 +247,8 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Platform
 
         public void ShowToast(string msg, int sec = 6)
         {
-            Toast.MakeText(CurrentActivity, msg, ToastLength.Short).Show();
+            // Android has two lengths: short (2 s) and long (3.5 s).
+            Toast.MakeText(CurrentActivity, msg, sec > 2 ? ToastLength.Long : ToastLength.Short).Show();
         }
     }
 }
