@@ -1,4 +1,4 @@
-// Stand-in for Android.OS on the headless phone: bundles, the UI thread's looper and queue, handlers, device facts.
+// Stand-in for Android.OS on the headless phone: bundles, the UI thread's looper and queue, handlers, the process.
 using System;
 using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
@@ -155,11 +155,6 @@ namespace Android.OS
         }
     }
 
-    public static class Build
-    {
-        public static string Serial => Device.Serial;
-    }
-
     public static class Process
     {
         public static int MyPid() => System.Environment.ProcessId;
@@ -168,10 +163,5 @@ namespace Android.OS
         {
             if (pid == MyPid()) Device.Kill();
         }
-    }
-
-    public static class Environment
-    {
-        public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(Device.ExternalStorage);
     }
 }

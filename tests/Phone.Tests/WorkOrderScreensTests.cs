@@ -97,6 +97,7 @@ namespace Phone.Tests
             Assert.Contains("[cellmilestoneTitleLabel#3] TextView \"Install result\"", groups);
 
             Assert.Contains("[Switch] Switch", run.Do("item workordermilestonesList 1 2"));
+            Assert.DoesNotContain("(checked)", run.Screen);
             Assert.Contains("[MilestoneValueEditText]", run.Do("back", "item workordermilestonesList 1 1"));
             Assert.Contains("Check In required before Submitting Milestones", run.Do("type MilestoneValueEditText SN-42", "click milestonesSaveButton"));
 
@@ -118,7 +119,7 @@ namespace Phone.Tests
         {
             using var run = SignedIn();
             Open(run, "100101");
-            Assert.Contains("action.VIEW file://", run.Do("tab 3", "item documentsList 1"));
+            Assert.Contains("action.VIEW content://com.zalberia.techmobile.fileprovider/cache/1_scope.txt", run.Do("tab 3", "item documentsList 1"));
             Assert.Contains("1_scope.txt type=text/plain", run.Screen);
 
             File.Delete(Directory.GetFiles(run.Storage, "*site-map.pdf", SearchOption.AllDirectories).Single());
