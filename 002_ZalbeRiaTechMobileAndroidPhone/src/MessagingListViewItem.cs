@@ -7,8 +7,8 @@ using MvvmCross.Binding.Droid.Views;
 namespace ZalbeRia.TechMobile.AndroidPhone
 {
     /// <summary>
-    /// List row for a message. The delete button field is never assigned here, so setting
-    /// IsVisibleDeleteButton needs it set first or it throws.
+    /// List row for a message. IsVisibleDeleteButton shows or hides the delete button only when
+    /// the row has one.
     /// </summary>
     internal class MessagingListViewItem : MvxListItemView
     {
@@ -39,7 +39,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone
             {
                 _isVisibleDeleteButton = value;
                 // Gone rather than Invisible, so the row reclaims the button's space.
-                _delBotton.Visibility = _isVisibleDeleteButton ? ViewStates.Visible : ViewStates.Gone;
+                _delBotton?.Visibility = _isVisibleDeleteButton ? ViewStates.Visible : ViewStates.Gone;
             }
         }
     }
