@@ -85,6 +85,15 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void WithNoStoredUserTheTokenReadsEmptyInsteadOfHanging()
+        {
+            Mvx.RegisterSingleton<IRepository>(_repository);
+            var read = Task.Run(() => new ZalbeRia.TechMobile.Core.Domain.AppContext().TokenId);
+            Assert.True(read.Wait(5000));
+            Assert.Null(read.Result);
+        }
+
+        [Fact]
         public async Task RpcErrorRepliesComeBackWithTheirMessageAndId()
         {
             Mvx.RegisterType<HttpClient>(() => new HttpClient());

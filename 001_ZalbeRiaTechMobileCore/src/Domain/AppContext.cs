@@ -28,7 +28,7 @@ namespace ZalbeRia.TechMobile.Core.Domain
             get
             {
                 // Without a cached token, blocks the caller until the first stored User's token is
-                // read; throws inside the continuation if no user exists, leaving the wait unset.
+                // read; with no user, or a failed read, the wait ends with no token.
                 if (string.IsNullOrEmpty(_tokenId))
                 {
 
@@ -37,8 +37,14 @@ namespace ZalbeRia.TechMobile.Core.Domain
                     var manualEvent = new ManualResetEvent(false);
                     taskCheck.ContinueWith(a =>
                     {
-                        _tokenId = a.Result.First().Token;
-                        manualEvent.Set();
+                        try
+                        {
+                            _tokenId = a.Result.First().Token;
+                        }
+                        finally
+                        {
+                            manualEvent.Set();
+                        }
                     });
                     manualEvent.WaitOne();
                 }
