@@ -34,7 +34,7 @@ namespace ZalbeRia.TechMobile.Core.Domain
 
                     Task<SQLite.Net.TableQuery<User>> taskCheck = Mvx.Resolve<IRepository>()
                         .AsQueryable<User>();
-                    var manualEvent = new ManualResetEvent(false);
+                    using var manualEvent = new ManualResetEvent(false);
                     taskCheck.ContinueWith(a =>
                     {
                         try
