@@ -108,6 +108,14 @@ namespace Phone.Tests
             var readOnly = run.Do("item workordermilestonesList 2 1");
             Assert.Contains("TextView \"Done\"", readOnly);
             Assert.DoesNotContain("milestonesSaveButton", readOnly);
+
+            // A milestone whose sending finds no server is not shown as sent.
+            run.Do("back", "item workordermilestonesList 1 1", "type MilestoneValueEditText SN-43");
+            run.Server.Stop();
+            run.Do("click milestonesSaveButton");
+            Open(run, "100101");
+            if (!run.Do("tab 2").Contains("Serial number")) run.Do("item workordermilestonesList 1");
+            Assert.Contains("[cellmilestoneImage#1] ImageView @right_arrow_25x25px", run.Screen);
         }
 
         [Fact]

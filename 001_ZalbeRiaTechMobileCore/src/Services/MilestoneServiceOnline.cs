@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ZalbeRia.TechMobile.Core.Extensions;
+using ZalbeRia.TechMobile.Core.Localization;
 using MvvmCross.Platform;
 
 namespace ZalbeRia.TechMobile.Core.Services
@@ -54,9 +55,11 @@ namespace ZalbeRia.TechMobile.Core.Services
                 Token       = _appContext.Token,
                 Milestone   = requestMilestone
             };
-            // The result is not checked here; the local save happens only if the call does not
-            // throw.
-            await _communicationService.GetAsync<SetMilestoneRequest, ResultResponse>(request);
+            // The local save happens only once the server has taken the milestone; no reply (the
+            // connection failed) or a reply holding "error" throws.
+            var response = await _communicationService.GetAsync<SetMilestoneRequest, ResultResponse>(request);
+            if (response?.Response == null || response.Response.ToLower().Contains("error"))
+                throw new ServiceCustomException(response?.ResponseDetails ?? Translater.T(LocalizeKey.ConnectivityProblem));
             await _repository.UpdateWithChildrenAsync(milestone);
         }
     }
