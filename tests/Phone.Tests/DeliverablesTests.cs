@@ -35,6 +35,11 @@ namespace Phone.Tests
             Assert.Contains("[celldeliverableImage#1] ImageView @tick_25x25px", back);
             Assert.Equal("Submitted", D(run, "5001").Status);
             Assert.Contains(Wo(run, "100101").Files, f => f.ReferenceID == "5001" && f.FileComment == "Rack front");
+
+            // A photo whose sending finds no server is not taken as sent.
+            run.Do("item WorkOrderTasksListView 2 1", "click ib_menu", Photo(run), "dialog Camera");
+            run.Server.Stop();
+            Assert.Contains("! toast: An error has occurred: the server cannot be reached.", run.Do("click btn_submit"));
         }
 
         [Fact]

@@ -11,12 +11,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ZalbeRia.TechMobile.Core.Extensions;
+using ZalbeRia.TechMobile.Core.Localization;
 
 namespace ZalbeRia.TechMobile.Core.Services
 {
     /// <summary>
     /// Online implementation of IDeliverableService: every send goes straight to the server and the
-    /// local record is marked "Submitted" only after the call returns.
+    /// local record is marked "Submitted" only after the server answers.
     /// </summary>
     public class DeliverableServiceOnline : IDeliverableService
     {
@@ -85,9 +86,11 @@ namespace ZalbeRia.TechMobile.Core.Services
                 FileComment = deliverable.Comment
             };
 
-            await _communicationService.GetAsync<SetFileRequest, SetFileResponse>(request);
+            // GetAsync gives no reply when the connection fails.
+            if (await _communicationService.GetAsync<SetFileRequest, SetFileResponse>(request) == null)
+                throw new ServiceCustomException(Translater.T(LocalizeKey.ConnectivityProblem));
 
-            // Status is set only after GetAsync returns, so a throwing upload leaves the
+            // Status is set only after the upload is answered, so a failed upload leaves the
             // deliverable unsent and SubmitUnsentDeliverables will pick it up again.
             deliverable.Status = "Submitted";
             await _repository.UpdateWithChildrenAsync(deliverable);
@@ -137,7 +140,8 @@ namespace ZalbeRia.TechMobile.Core.Services
                 FileComment = "Signature Capture",
             };
 
-            await _communicationService.GetAsync<SetFileRequest, SetFileResponse>(request);
+            if (await _communicationService.GetAsync<SetFileRequest, SetFileResponse>(request) == null)
+                throw new ServiceCustomException(Translater.T(LocalizeKey.ConnectivityProblem));
 
             deliverable.Status = "Submitted";
             await _repository.UpdateWithChildrenAsync(deliverable);
