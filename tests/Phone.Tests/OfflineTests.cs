@@ -52,8 +52,10 @@ namespace Phone.Tests
             run.Do("tab 4", "item WorkOrderTasksListView 1 1", "picture " + Path.Combine(AppContext.BaseDirectory, "Resources", "drawable", "logo.png"),
                 "click ib_menu", "dialog Camera", "type editText_input Rack done", "click btn_submit",
                 "item WorkOrderTasksListView 1 2", "type ElementValue#1 SN-1", "type ElementValue#2 Yes", "click SubmitButton",
-                "sign signature_pad", "click ButtonSignatureAccept",
-                "click Check Out", "type ElementValue#1 Installed", "type ElementValue#2 Clean", "click SubmitButton", "dialog OK",
+                "sign signature_pad", "click ButtonSignatureAccept");
+            using (var db = new SQLite.SQLiteConnection(Path.Combine(run.Storage, "Documents", "techMobile.sqlite")))
+                Assert.Equal("Submitted", db.ExecuteScalar<string>("select Status from Deliverable where DeliverableID = '5002'"));
+            run.Do("click Check Out", "type ElementValue#1 Installed", "type ElementValue#2 Clean", "click SubmitButton", "dialog OK",
                 "item WorkOrderListView 7", "longitem listView 1", "dialog OK", "back");
             Assert.Equal(7, Queued(run));
             lock (state) Assert.False(state.WorkOrder("100101").IsCheckedIn);

@@ -172,6 +172,7 @@ namespace ZalbeRia.TechMobile.Core.Services
             await _repository.InsertAsync(offlineQueueItem);
             #endregion
 
+            deliverable.Status = "Submitted";
             await _repository.UpdateWithChildrenAsync(deliverable);
         }
 
