@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using AutoMapper;
 using MvvmCross.Platform;
@@ -124,6 +125,41 @@ namespace Core.Tests
             Assert.Equal(request.Id, (string)response.Id);
             Assert.IsType<RpcCustomException>(response.Error.CreateException());
             listener.Close();
+        }
+
+        [Fact]
+        public async Task DocumentsOfTheSameNameInTwoFoldersKeepTheirOwnFiles()
+        {
+            Mvx.RegisterType<HttpClient>(() => new HttpClient());
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}/";
+            socket.Stop();
+
+            // Each file holds its own path.
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    HttpListenerContext context;
+                    try { context = await listener.GetContextAsync(); } catch { return; }
+                    await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(context.Request.Url.AbsolutePath));
+                    context.Response.Close();
+                }
+            });
+            foreach (var folder in new[] { "a", "b" })
+                await _repository.InsertAsync(new WorkOrderFile { Url = url + folder + "/report.txt" });
+
+            var store = new MvvmCross.Plugins.File.MvxFileStore(_path + ".files");
+            await new DocumentService(_repository, store, store).SyncronizeAllDocumentsAsync(CancellationToken.None);
+            listener.Close();
+
+            var files = await _repository.GetAllAsync<WorkOrderFile>();
+            Assert.Equal(new[] { "/a/report.txt", "/b/report.txt" }, files.Select(f => File.ReadAllText(store.NativePath(f.LocalFilePath))));
+            Directory.Delete(_path + ".files", true);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.Domain;
 using ZalbeRia.TechMobile.Core.DomainEntities;
+using ZalbeRia.TechMobile.Core.Extensions;
 using ZalbeRia.TechMobile.Core.Infrastructure.Logging;
 using ZalbeRia.TechMobile.Core.Platform;
 using MvvmCross.Platform;
@@ -41,10 +42,10 @@ namespace ZalbeRia.TechMobile.Core.Services
                 token.ThrowIfCancellationRequested();
 
                 var url = group.Key;
-                // The local path is the last URL segment in lower case; two URLs ending in names
-                // that differ only by case land on the same file.
+                // The local path is the last URL segment in lower case after a hash of the whole
+                // URL, so URLs ending in the same name keep their own files.
                 var name = url.Split('/').Last();
-                var filePath = name.ToLower();
+                var filePath = url.Get32HashCode().ToString("x8") + "_" + name.ToLower();
 
                 // A file already on the device is not downloaded again, but its rows are still
                 // updated below.
