@@ -170,7 +170,15 @@ namespace ZalbeRia.TechMobile.Core.Services
 
         async void IdsAvailable(string userID, string pushToken)
         {
-            await SendStoreUserAppDeviceAsync(userID);
+            // The device registration is tried again at the next sign-in; a failure must not
+            // escape this callback.
+            try
+            {
+                await SendStoreUserAppDeviceAsync(userID);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         public async Task<string> ForgotPasswordAsync(string email, string accessCode)
