@@ -20,6 +20,8 @@ using ZalbeRia.TechMobile.Core.Contracts.Messages.Requests;
 using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.Domain;
 using ZalbeRia.TechMobile.Core.DomainEntities;
+using ZalbeRia.TechMobile.Core.Infrastructure.Jobs;
+using ZalbeRia.TechMobile.Core.Infrastructure.Logging;
 using ZalbeRia.TechMobile.Core.JsonRpc;
 using ZalbeRia.TechMobile.Core.Services;
 
@@ -160,6 +162,29 @@ namespace Core.Tests
             var files = await _repository.GetAllAsync<WorkOrderFile>();
             Assert.Equal(new[] { "/a/report.txt", "/b/report.txt" }, files.Select(f => File.ReadAllText(store.NativePath(f.LocalFilePath))));
             Directory.Delete(_path + ".files", true);
+        }
+
+        private class FailingOnceJob : Job
+        {
+            public int Runs;
+            public override string GetName() => "FailingOnce";
+            public override bool IsRepeatable() => true;
+            public override int GetRepetitionIntervalTime() => 10;
+
+            protected override void Execute(CancellationTokenSource token)
+            {
+                if (++Runs == 1) throw new InvalidOperationException("database is locked");
+                token.Cancel();
+            }
+        }
+
+        [Fact]
+        public void ARepeatingJobRunsAgainAfterARunThatFailed()
+        {
+            Mvx.RegisterType<ILogger, ConsoleLogger>();
+            var job = new FailingOnceJob();
+            job.ExecuteJob();
+            Assert.Equal(2, job.Runs);
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using MvvmCross.Platform;
+using ZalbeRia.TechMobile.Core.Infrastructure.Logging;
 
 namespace ZalbeRia.TechMobile.Core.Infrastructure.Jobs
 {
@@ -31,7 +33,15 @@ namespace ZalbeRia.TechMobile.Core.Infrastructure.Jobs
                         {
                             cancellationTokenSource.Token.ThrowIfCancellationRequested();
                         }
-                        Execute(cancellationTokenSource);
+                        try
+                        {
+                            Execute(cancellationTokenSource);
+                        }
+                        catch (Exception exception)
+                        {
+                            // A failed run is logged and the job runs again after the interval.
+                            Mvx.Resolve<ILogger>().Exception(exception);
+                        }
                         // The delay uses the same token, so a cancel during the wait also stops
                         // the loop.
                         Task.Delay(GetRepetitionIntervalTime(), cancellationTokenSource.Token).Wait(cancellationTokenSource.Token);
