@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -185,6 +186,23 @@ namespace Core.Tests
             var job = new FailingOnceJob();
             job.ExecuteJob();
             Assert.Equal(2, job.Runs);
+        }
+
+        [Fact]
+        public void DateRangesReadTheirDatesAlikeOnADeviceOfAnotherCalendar()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            var range = new DateTimeRange { StartDate = "05/01/2024", EndDate = "05/03/2024" };
+            try
+            {
+                Assert.Equal(new DateTime(2024, 5, 1), range.StartDateTime);
+                Assert.Equal(new DateTime(2024, 5, 4), range.EndDateTime);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

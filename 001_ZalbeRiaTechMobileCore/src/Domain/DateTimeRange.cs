@@ -10,9 +10,9 @@ namespace ZalbeRia.TechMobile.Core.Domain
         public string EndDate { get; set; }
 
         [JsonIgnore]
-        public DateTime StartDateTime => DateTime.ParseExact(this.StartDate, "MM/dd/yyyy", CultureInfo.CurrentCulture);
+        public DateTime StartDateTime => DateTime.ParseExact(this.StartDate, "MM/dd/yyyy", CultureInfo.InvariantCulture);
         [JsonIgnore]
-        public DateTime EndDateTime => DateTime.ParseExact(this.EndDate, "MM/dd/yyyy", CultureInfo.CurrentCulture)
+        public DateTime EndDateTime => DateTime.ParseExact(this.EndDate, "MM/dd/yyyy", CultureInfo.InvariantCulture)
             .AddDays(1.0);
     }
 }
