@@ -127,6 +127,7 @@ namespace Core.Tests
             Assert.Equal("2.0 GetTechStatus jane", response.Error.Message);
             Assert.Equal(request.Id, (string)response.Id);
             Assert.IsType<RpcCustomException>(response.Error.CreateException());
+            Assert.IsType<RpcInternalErrorException>(new RpcError(RpcErrorCode.InternalError, "Server failure").CreateException());
             listener.Close();
         }
 

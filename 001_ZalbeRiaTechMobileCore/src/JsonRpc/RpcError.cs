@@ -118,10 +118,8 @@ namespace ZalbeRia.TechMobile.Core.JsonRpc
                     return new RpcMethodNotFoundException(this);
                 case RpcErrorCode.InvalidParams:
                     return new RpcInvalidParametersException(this);
-                // InternalError produces an RpcInvalidParametersException here, so callers cannot
-                // tell it apart from InvalidParams by exception type.
                 case RpcErrorCode.InternalError:
-                    return new RpcInvalidParametersException(this);
+                    return new RpcInternalErrorException(this);
                 default:
                     return new RpcCustomException(this);
             }

@@ -43,6 +43,11 @@ namespace ZalbeRia.TechMobile.Core.JsonRpc
         public RpcInvalidParametersException(RpcError error) : base(error) { }
     }
 
+    public class RpcInternalErrorException : RpcException
+    {
+        public RpcInternalErrorException(RpcError error) : base(error) { }
+    }
+
     /// <summary>
     /// A server error outside the standard codes, or any error a service rethrows.
     /// </summary>
