@@ -59,7 +59,7 @@ namespace ZalbeRia.TechMobile.Core.Services
             }
             catch (Exception ex)
             {
-                return false;
+                throw;
             }
 
             return true;
