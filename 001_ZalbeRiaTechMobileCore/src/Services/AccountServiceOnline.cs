@@ -205,8 +205,7 @@ namespace ZalbeRia.TechMobile.Core.Services
             var requests = await _repository.GetAllAsync<TechIdRequest>();
 
             var isRequestExists = requests
-                ?.FirstOrDefault()
-                ?.IsAvailableRequest == false;
+                ?.Any(x => x.TechId == techId && !x.IsAvailableRequest) == true;
             if (isRequestExists)
             {
                 throw new Exception($"You have already asked to retrieve an email address for Tech ID {techId}.");
