@@ -1,10 +1,12 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using AutoMapper;
 using MvvmCross.Platform;
@@ -19,6 +21,8 @@ using ZalbeRia.TechMobile.Core.Contracts.Messages.Requests;
 using ZalbeRia.TechMobile.Core.Data;
 using ZalbeRia.TechMobile.Core.Domain;
 using ZalbeRia.TechMobile.Core.DomainEntities;
+using ZalbeRia.TechMobile.Core.Infrastructure.Jobs;
+using ZalbeRia.TechMobile.Core.Infrastructure.Logging;
 using ZalbeRia.TechMobile.Core.JsonRpc;
 using ZalbeRia.TechMobile.Core.Services;
 
@@ -85,6 +89,15 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void WithNoStoredUserTheTokenReadsEmptyInsteadOfHanging()
+        {
+            Mvx.RegisterSingleton<IRepository>(_repository);
+            var read = Task.Run(() => new ZalbeRia.TechMobile.Core.Domain.AppContext().TokenId);
+            Assert.True(read.Wait(5000));
+            Assert.Null(read.Result);
+        }
+
+        [Fact]
         public async Task RpcErrorRepliesComeBackWithTheirMessageAndId()
         {
             Mvx.RegisterType<HttpClient>(() => new HttpClient());
@@ -114,7 +127,83 @@ namespace Core.Tests
             Assert.Equal("2.0 GetTechStatus jane", response.Error.Message);
             Assert.Equal(request.Id, (string)response.Id);
             Assert.IsType<RpcCustomException>(response.Error.CreateException());
+            Assert.IsType<RpcInternalErrorException>(new RpcError(RpcErrorCode.InternalError, "Server failure").CreateException());
             listener.Close();
+        }
+
+        [Fact]
+        public async Task DocumentsOfTheSameNameInTwoFoldersKeepTheirOwnFiles()
+        {
+            Mvx.RegisterType<HttpClient>(() => new HttpClient());
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}/";
+            socket.Stop();
+
+            // Each file holds its own path.
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    HttpListenerContext context;
+                    try { context = await listener.GetContextAsync(); } catch { return; }
+                    await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(context.Request.Url.AbsolutePath));
+                    context.Response.Close();
+                }
+            });
+            foreach (var folder in new[] { "a", "b" })
+                await _repository.InsertAsync(new WorkOrderFile { Url = url + folder + "/report.txt" });
+
+            var store = new MvvmCross.Plugins.File.MvxFileStore(_path + ".files");
+            await new DocumentService(_repository, store, store).SyncronizeAllDocumentsAsync(CancellationToken.None);
+            listener.Close();
+
+            var files = await _repository.GetAllAsync<WorkOrderFile>();
+            Assert.Equal(new[] { "/a/report.txt", "/b/report.txt" }, files.Select(f => File.ReadAllText(store.NativePath(f.LocalFilePath))));
+            Directory.Delete(_path + ".files", true);
+        }
+
+        private class FailingOnceJob : Job
+        {
+            public int Runs;
+            public override string GetName() => "FailingOnce";
+            public override bool IsRepeatable() => true;
+            public override int GetRepetitionIntervalTime() => 10;
+
+            protected override void Execute(CancellationTokenSource token)
+            {
+                if (++Runs == 1) throw new InvalidOperationException("database is locked");
+                token.Cancel();
+            }
+        }
+
+        [Fact]
+        public void ARepeatingJobRunsAgainAfterARunThatFailed()
+        {
+            Mvx.RegisterType<ILogger, ConsoleLogger>();
+            var job = new FailingOnceJob();
+            job.ExecuteJob();
+            Assert.Equal(2, job.Runs);
+        }
+
+        [Fact]
+        public void DateRangesReadTheirDatesAlikeOnADeviceOfAnotherCalendar()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            var range = new DateTimeRange { StartDate = "05/01/2024", EndDate = "05/03/2024" };
+            try
+            {
+                Assert.Equal(new DateTime(2024, 5, 1), range.StartDateTime);
+                Assert.Equal(new DateTime(2024, 5, 4), range.EndDateTime);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

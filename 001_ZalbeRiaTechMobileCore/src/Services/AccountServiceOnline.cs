@@ -59,7 +59,7 @@ namespace ZalbeRia.TechMobile.Core.Services
             }
             catch (Exception ex)
             {
-                return false;
+                throw;
             }
 
             return true;
@@ -170,7 +170,15 @@ namespace ZalbeRia.TechMobile.Core.Services
 
         async void IdsAvailable(string userID, string pushToken)
         {
-            await SendStoreUserAppDeviceAsync(userID);
+            // The device registration is tried again at the next sign-in; a failure must not
+            // escape this callback.
+            try
+            {
+                await SendStoreUserAppDeviceAsync(userID);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         public async Task<string> ForgotPasswordAsync(string email, string accessCode)
@@ -197,8 +205,7 @@ namespace ZalbeRia.TechMobile.Core.Services
             var requests = await _repository.GetAllAsync<TechIdRequest>();
 
             var isRequestExists = requests
-                ?.FirstOrDefault()
-                ?.IsAvailableRequest == false;
+                ?.Any(x => x.TechId == techId && !x.IsAvailableRequest) == true;
             if (isRequestExists)
             {
                 throw new Exception($"You have already asked to retrieve an email address for Tech ID {techId}.");
