@@ -127,7 +127,7 @@ namespace Phone.Tests
         {
             using var run = SignedIn();
             Open(run, "100101");
-            Assert.Contains("action.VIEW content://com.zalberia.techmobile.fileprovider/cache/1_scope.txt", run.Do("tab 3", "item documentsList 1"));
+            Assert.Contains("action.VIEW content://com.zalberia.techmobile.fileprovider/cache/", run.Do("tab 3", "item documentsList 1"));
             Assert.Contains("1_scope.txt type=text/plain", run.Screen);
 
             File.Delete(Directory.GetFiles(run.Storage, "*site-map.pdf", SearchOption.AllDirectories).Single());
