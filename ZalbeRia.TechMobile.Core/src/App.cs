@@ -109,14 +109,14 @@ namespace ZalbeRia.TechMobile.Core
         /// The steps run in order: record the state, mark the main menu as not synced, stop the
         /// long-running task, then swap the service registrations.
         /// </summary>
-        private void CurrentOnConnectivityChanged(ConnectivityStateMessage connectivityChangedEventArgs)
+        private void CurrentOnConnectivityChanged(ConnectivityStateMessage message)
         {
-            Mvx.Resolve<IAppContext>().IsOnline = connectivityChangedEventArgs.IsOnline;
+            Mvx.Resolve<IAppContext>().IsOnline = message.IsOnline;
             Mvx.Resolve<IAppContext>().IsMainMenuSynced = false;
 
             Mvx.Resolve<ILongRunningTaskService>().Stop();
 
-            RegisterDefaultTypes(connectivityChangedEventArgs.IsOnline);
+            RegisterDefaultTypes(message.IsOnline);
         }
 
         /// <summary>

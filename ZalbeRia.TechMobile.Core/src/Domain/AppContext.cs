@@ -35,11 +35,11 @@ namespace ZalbeRia.TechMobile.Core.Domain
                     Task<SQLite.Net.TableQuery<User>> taskCheck = Mvx.Resolve<IRepository>()
                         .AsQueryable<User>();
                     using var manualEvent = new ManualResetEvent(false);
-                    taskCheck.ContinueWith(a =>
+                    taskCheck.ContinueWith(task =>
                     {
                         try
                         {
-                            _tokenId = a.Result.First().Token;
+                            _tokenId = task.Result.First().Token;
                         }
                         finally
                         {

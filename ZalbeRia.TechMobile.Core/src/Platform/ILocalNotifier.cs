@@ -11,6 +11,6 @@ namespace ZalbeRia.TechMobile.Core.Platform
         /// <summary>
         /// Warns when WorkOrders are going to be Expire. according preferences/setting
         /// </summary>
-        void WarnWorkOrdersBeforeExpiration(IEnumerable<WorkOrder> order);
+        void WarnWorkOrdersBeforeExpiration(IEnumerable<WorkOrder> orders);
     }
 }

@@ -107,7 +107,7 @@ namespace ZalbeRia.TechMobile.Core.Services
 
         public async Task<string> GetAccessCode(string userEmail)
         {
-            GetAccessCodeRequest _request = new GetAccessCodeRequest
+            GetAccessCodeRequest request = new GetAccessCodeRequest
             {
                 DeviceId = _appContext.DeviceId,
                 UserEmail = userEmail,
@@ -115,19 +115,19 @@ namespace ZalbeRia.TechMobile.Core.Services
                 Longitude = 0
             };
 
-            return await _communicationService.GetAsync<GetAccessCodeRequest, string>(_request);
+            return await _communicationService.GetAsync<GetAccessCodeRequest, string>(request);
         }
 
         public async Task<string> GetTechStatusAsync(string userName, string password, string deviceId)
         {
-            GetTechStatusRequest _request = new GetTechStatusRequest
+            GetTechStatusRequest request = new GetTechStatusRequest
             {
                 UserName = userName,
                 Password = password,
                 DeviceId = deviceId
             };
 
-            return await _communicationService.GetAsync<GetTechStatusRequest, string>(_request);
+            return await _communicationService.GetAsync<GetTechStatusRequest, string>(request);
         }
 
         private async Task<User> GetUserProfileAsync(string token, string deviceId)

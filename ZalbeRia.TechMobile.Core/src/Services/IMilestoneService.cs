@@ -19,9 +19,6 @@ namespace ZalbeRia.TechMobile.Core.Services
         /// </summary>
         Task<Milestone> GetMilestoneById(string milestoneId);
 
-        /// <summary>
-        /// Despite the parameter's name, it takes a milestone.
-        /// </summary>
-        Task SendMilestone(Milestone deliverable);
+        Task SendMilestone(Milestone milestone);
     }
 }

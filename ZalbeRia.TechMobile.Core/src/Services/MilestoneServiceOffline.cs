@@ -38,8 +38,8 @@ namespace ZalbeRia.TechMobile.Core.Services
         {
             // The lookup is limited to the current work order, so a milestone id from any other
             // work order returns null.
-            var winrMilestones = (await _workOrderService.GetWorkOrderByIdAsync(_appContext.CurrentServerWorkOrderId)).Milestones;
-            var milsestone = winrMilestones.FirstOrDefault(a => a.MilestoneId == milestoneId);
+            var workOrderMilestones = (await _workOrderService.GetWorkOrderByIdAsync(_appContext.CurrentServerWorkOrderId)).Milestones;
+            var milsestone = workOrderMilestones.FirstOrDefault(a => a.MilestoneId == milestoneId);
             return milsestone;
         }
         public async Task SendMilestone(Milestone milestone)

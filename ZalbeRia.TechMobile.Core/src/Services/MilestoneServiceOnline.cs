@@ -41,8 +41,8 @@ namespace ZalbeRia.TechMobile.Core.Services
         {
             // Only the current work order's milestones are searched; a milestone id found nowhere
             // there returns null.
-            var winrMilestones = (await _workOrderService.GetWorkOrderByIdAsync(_appContext.CurrentServerWorkOrderId)).Milestones;
-            var milsestone = winrMilestones.FirstOrDefault(a=>a.MilestoneId == milestoneId);
+            var workOrderMilestones = (await _workOrderService.GetWorkOrderByIdAsync(_appContext.CurrentServerWorkOrderId)).Milestones;
+            var milsestone = workOrderMilestones.FirstOrDefault(a=>a.MilestoneId == milestoneId);
             return milsestone;
         }
         public async Task SendMilestone(Milestone milestone)

@@ -56,11 +56,11 @@ namespace ZalbeRia.TechMobile.Core.Services
             await MessagingService.SynchronizeMessagesAsync();
         }
 
-        private async Task HandleWorkOrders(string data)
+        private async Task HandleWorkOrders(string workOrderIds)
         {
             // For work orders, "messageid" may hold several ids separated by commas; spaces around
             // each id are trimmed.
-            var workOrders = data.Split(',').Select(x => x.Trim());
+            var workOrders = workOrderIds.Split(',').Select(x => x.Trim());
 
             foreach (var workorderid in workOrders)
             {

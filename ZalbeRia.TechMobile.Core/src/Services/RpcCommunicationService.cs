@@ -100,10 +100,10 @@ namespace ZalbeRia.TechMobile.Core.Services
 
                 // The request is serialized once for the log and again inside the client, so the
                 // logged payload matches what is sent only if serialization is deterministic.
-                var task = await _client.SendRequestAsync(new RpcRequest(request.Id, request.Endpoint, request));
+                var response = await _client.SendRequestAsync(new RpcRequest(request.Id, request.Endpoint, request));
 
                 log.Duration = DateTime.Now - log.CreatedAt;
-                log.ResponsePayload = JsonConvert.SerializeObject(task.Result);
+                log.ResponsePayload = JsonConvert.SerializeObject(response.Result);
                 // Every completed call is logged before the error check, so server errors are
                 // recorded too.
                 await LogService.InsertAsync(log);
@@ -112,15 +112,15 @@ namespace ZalbeRia.TechMobile.Core.Services
                 // contact with the server, not a successful result.
                 _appContext.LastSyncDateUtc = DateTime.UtcNow;
 
-                if (task.HasError)
+                if (response.HasError)
                 {
-                    throw new RpcCustomException(task.Error)
+                    throw new RpcCustomException(response.Error)
                     {
                         Title = "Response Error"
                     };
                 }
 
-                var result = task.Result.ToObject<TResponse>();
+                var result = response.Result.ToObject<TResponse>();
                 if (result == null)
                     throw new RpcClientUnknownException("Response is empty.");
                 return result;
@@ -159,21 +159,21 @@ namespace ZalbeRia.TechMobile.Core.Services
                 RequestPayload = request
             };
 
-            var task = await _client.SendQueueRequestAsync(request);
+            var response = await _client.SendQueueRequestAsync(request);
 
             log.Duration = DateTime.Now - log.CreatedAt;
-            log.ResponsePayload = JsonConvert.SerializeObject(task.Result);
+            log.ResponsePayload = JsonConvert.SerializeObject(response.Result);
             await LogService.InsertAsync(log);
 
-            if (task.HasError)
+            if (response.HasError)
             {
-                throw new RpcCustomException(task.Error)
+                throw new RpcCustomException(response.Error)
                 {
                     Title = "Response Error"
                 };
             }
 
-            if (task.Result == null)
+            if (response.Result == null)
                 throw new RpcClientUnknownException("Response is empty.");
         }
 

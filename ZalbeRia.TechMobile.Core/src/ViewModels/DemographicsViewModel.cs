@@ -27,7 +27,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 		public DemographicsViewModel(IRepository repository)
 		{
 			_repository = repository;
-			var list = new List<string> {
+			var states = new List<string> {
 				"AK", "AL", "AR", "AZ", "CA", "CO", "CT", "DE", "FL", "GA", "HI", "IA", "ID", "IL", "IN", "KS", "KY", "LA", "MA", "MD",
 				"ME", "MI", "MN", "MO", "MS", "MT", "NC", "ND", "NE", "NH", "NJ", "NM", "NV", "NY", "OH", "OK", "OR", "PA", "RI", 
 				"SC", "SD", "TN", "TX", "UT", "VA", "VT", "WA", "WI", "WV", "WY"};
@@ -38,7 +38,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 				new DemographicsItem {Name = "Last Name", Value = "", Type="string", Length = 50, Picker = new List<string>()},
 				new DemographicsItem {Name = "Street Address", Value = "", Type="string", Length = 50, Picker = new List<string>()},
 				new DemographicsItem {Name = "City", Value = "", Type="string", Length = 50, Picker = new List<string>()},
-				new DemographicsItem {Name = "State", Value = "", Picker = list, Type="string", Length = 50},
+				new DemographicsItem {Name = "State", Value = "", Picker = states, Type="string", Length = 50},
 				new DemographicsItem {Name = "Postal Code", Value = "", Type="int", Length = 5, Picker = new List<string>()},
 				new DemographicsItem {Name = "Country", Value = "USA", Type="string", Length = 50, Picker = new List<string>()},
 				new DemographicsItem {Name = "Phone Number", Value = "", Type="phoneNumber", Length = 10, Picker = new List<string>()},
@@ -71,9 +71,9 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 		async void GoToNextScreen()
 		{
 			var isError = false;
-			foreach (var i in _list)
+			foreach (var item in _list)
 			{
-				if (String.IsNullOrEmpty(i.Value.ToString()))
+				if (String.IsNullOrEmpty(item.Value.ToString()))
 				{
 					isError = true;
 					break;

@@ -71,10 +71,10 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 
         public IMvxCommand RowClickedCommand => _rowClickedCommand ?? (_rowClickedCommand = new MvxCommand<SingleSkillViewModel>(RowClicked));
 
-        private void GetRegistrationSkillsSuccess(List<SkillProfileDto> obj)
+        private void GetRegistrationSkillsSuccess(List<SkillProfileDto> skillProfiles)
         {
             List<SingleSkillViewModel> modelsList = new List<SingleSkillViewModel>();
-            foreach (var skillProfileDto in obj)
+            foreach (var skillProfileDto in skillProfiles)
             {
                 var singleSkillViewModel = new SingleSkillViewModel()
                 {
@@ -131,9 +131,9 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 
             var skills = new List<SingleSkillViewModel>();
 
-            foreach (var value in Skills)
+            foreach (var skillGroup in Skills)
             {
-                skills.AddRange(value.Value);
+                skills.AddRange(skillGroup.Value);
             }
 
             foreach (var skillDb in skills)

@@ -58,12 +58,12 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.Alerts
       IsBusy = false;
     }
 
-    private void FailedRequest(Error obj)
+    private void FailedRequest(Error error)
     {
       IsBusy = false;
     }
 
-    private void AckAlertsSuccess(AckAlertResponse obj)
+    private void AckAlertsSuccess(AckAlertResponse response)
     {
       IsBusy = false;
     }

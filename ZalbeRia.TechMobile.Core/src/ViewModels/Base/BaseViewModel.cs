@@ -25,13 +25,13 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.Base
     /// <summary>
     /// Shows a toast on every connectivity change, only between Appearance and DisAppearance.
     /// </summary>
-    private void ConnectivityStateHandler(ConnectivityStateMessage obj)
+    private void ConnectivityStateHandler(ConnectivityStateMessage stateMessage)
     {
-      var us = Mvx.Resolve<IUserInteraction>();
-      var message = obj.IsOnline
+      var userInteraction = Mvx.Resolve<IUserInteraction>();
+      var message = stateMessage.IsOnline
         ? Translater.T(LocalizeKey.OnLine)
         : Translater.T(LocalizeKey.OffLine);
-      us.ShowToast(message, ToastLength.Long);
+      userInteraction.ShowToast(message, ToastLength.Long);
     }
 
     private string _basyText;

@@ -73,15 +73,15 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.SkillViewModels
             }
         }
 
-        void SkillSelected(SkillOptionForBind obj)
+        void SkillSelected(SkillOptionForBind option)
         {
             // The option is looked up by its text. If two options share the same text, the first
             // one's key is taken.
-            Skill.Strength = Skill.SkillOptions.FirstOrDefault(x => x.Value == obj.SkillOption).Key;
+            Skill.Strength = Skill.SkillOptions.FirstOrDefault(x => x.Value == option.SkillOption).Key;
 
             // Index is found before the flags are cleared, and the options list is the same cached
             // instance, so the item is still there.
-            var index = SkillOptionsForBindList.IndexOf(obj);
+            var index = SkillOptionsForBindList.IndexOf(option);
 
             // clear others entries IsChecked property then set the selected entry
             foreach (var entry in SkillOptionsForBindList)

@@ -92,19 +92,19 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
             {
                 // A new list is built on every read, so a selected Duration is never the same
                 // instance as an item of a later read.
-                List<Duration> l = new List<Duration>();
+                List<Duration> durations = new List<Duration>();
                 // The step count is rounded up, so with 50 minutes remaining the choices are 15,
                 // 30, 45 and 60, the last covering the leftover. With nothing remaining, or a
                 // negative remaining, the list is empty.
                 int steps = (_remaining + 14) / 15;
                 for (int i = 1; i < steps + 1; i++)
                 {
-                    l.Add(new Duration
+                    durations.Add(new Duration
                     {
                         Time = 15 * i
                     });
                 }
-                return l;
+                return durations;
             }
         }
         public List<OutOfScopeRepresentModel> OutOfScopeRepresenterItems
@@ -171,9 +171,9 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
             IsBusy = true;
             try
             {
-                WorkOrder server = await _workOrderService.GetWorkOrderByIdAsync(AppContext.CurrentServerWorkOrderId, false);
-                _timeOnsiteMinutes = server.TimeOnSite;
-                _expectedDurationMinutes = server.ExpectedDurationMinutes;
+                WorkOrder workOrder = await _workOrderService.GetWorkOrderByIdAsync(AppContext.CurrentServerWorkOrderId, false);
+                _timeOnsiteMinutes = workOrder.TimeOnSite;
+                _expectedDurationMinutes = workOrder.ExpectedDurationMinutes;
 
                 // Overage is negative when the technician finished early; remaining starts equal
                 // to it.

@@ -71,18 +71,18 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
             }
         }
 
-        private void SwitchToggle(bool obj)
+        private void SwitchToggle(bool isOn)
         {
             // A switch milestone is stored as the string "1" for on and "0" for off.
-            Milestone.MilestoneValue = obj ? "1" : "0";
+            Milestone.MilestoneValue = isOn ? "1" : "0";
             // Milestone keeps the same reference, so change is raised by hand for the view to
             // reread its value.
             RaisePropertyChanged(() => Milestone);
         }
 
-        private void TextChanged(string obj)
+        private void TextChanged(string text)
         {
-            Milestone.MilestoneValue = obj;
+            Milestone.MilestoneValue = text;
             RaisePropertyChanged(() => Milestone);
         }
 
