@@ -25,7 +25,7 @@ namespace ZalbeRia.TechMobile.Core.Data
         /// </summary>
         public void Init()
         {
-            Tables(false);
+            CreateTables(false);
         }
 
         /// <summary>
@@ -33,28 +33,28 @@ namespace ZalbeRia.TechMobile.Core.Data
         /// </summary>
         public void ReCreateBb()
         {
-            Tables(true);
+            CreateTables(true);
         }
 
-        private void Tables(bool drop)
+        private void CreateTables(bool drop)
         {
-            Table<User>(drop);
-            Table<Skill>(drop);
-            Table<WorkOrder>(drop);
-            Table<Location>(drop);
-            Table<CheckOutData>(drop);
-            Table<Deliverable>(drop);
-            Table<Milestone>(drop);
-            Table<Note>(drop);
-            Table<WorkOrderFile>(drop);
-            Table<OfflineQueue>(drop);
-            Table<TechIdRequest>(drop);
-            Table<Message>(drop);
-            Table<Alert>(drop);
-            Table<Log>(drop);
+            CreateTable<User>(drop);
+            CreateTable<Skill>(drop);
+            CreateTable<WorkOrder>(drop);
+            CreateTable<Location>(drop);
+            CreateTable<CheckOutData>(drop);
+            CreateTable<Deliverable>(drop);
+            CreateTable<Milestone>(drop);
+            CreateTable<Note>(drop);
+            CreateTable<WorkOrderFile>(drop);
+            CreateTable<OfflineQueue>(drop);
+            CreateTable<TechIdRequest>(drop);
+            CreateTable<Message>(drop);
+            CreateTable<Alert>(drop);
+            CreateTable<Log>(drop);
         }
 
-        private void Table<T>(bool drop) where T : new()
+        private void CreateTable<T>(bool drop) where T : new()
         {
             if (drop) _connection.DropTable<T>();
             _connection.CreateTable<T>();

@@ -46,7 +46,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 
         public WorkOrdersViewModel()
         {
-            // GetData, GetAlertsSuccess and CountMessagesAsync address items by index, so this
+            // GetData, CountAlerts and CountMessagesAsync address items by index, so this
             // order must stay in step with those indexes (0 today through 6 messages).
             MenuItems = new ObservableCollection<WorkOrderMenuItem>
             {
@@ -84,7 +84,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 		        await Sync();
 	        }
 
-			GetAlertsSuccess();
+			CountAlerts();
             GetData();
             await CountMessagesAsync();
             IsNeedReload = true;
@@ -361,7 +361,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
             }
         }
 
-	    private void GetAlertsSuccess()
+	    private void CountAlerts()
 	    {
 		    var alerts = AlertService.GetAlerts();
 		    MenuItems[5].CountWorkOrders = alerts.Count;

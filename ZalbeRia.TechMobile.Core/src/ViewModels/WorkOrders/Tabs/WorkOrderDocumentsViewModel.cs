@@ -19,12 +19,12 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
     /// </summary>
     public sealed class WorkOrderDocumentsViewModel : ExpirableViewModel
     {
-        private IWorkOrderService _documentsService
+        private IWorkOrderService _workOrderService
         {
             get { return Mvx.Resolve<IWorkOrderService>(); }
         }
 
-        private IDocumentService _fileService
+        private IDocumentService _documentService
         {
             get { return Mvx.Resolve<IDocumentService>(); }
         }
@@ -59,7 +59,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
             {
                 // The id argument is not used; documents always come from the current server work
                 // order.
-                Documents = await _documentsService.GetDocumentsById(AppContext.CurrentServerWorkOrderId);
+                Documents = await _workOrderService.GetDocumentsById(AppContext.CurrentServerWorkOrderId);
             }
             catch (Exception ex)
             {
@@ -74,7 +74,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
         /// </summary>
         private async void OpenDocument(WorkOrderFile document)
         {
-            if (_fileService.ExistOnDevice(document.LocalFilePath))
+            if (_documentService.ExistOnDevice(document.LocalFilePath))
             {
                 await OpenLocalDocument(document);
             }
@@ -104,7 +104,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
 
         private async Task OpenLocalDocument(WorkOrderFile document)
         {
-            var path = _fileService.GetAbsolutePath(document.LocalFilePath);
+            var path = _documentService.GetAbsolutePath(document.LocalFilePath);
             if (string.IsNullOrEmpty(path))
             {
                 await Mvx.Resolve<IUserInteraction>().AlertAsync("The path for the document was not found. Please contact Contoso Support.", "Document Error", "OK");
