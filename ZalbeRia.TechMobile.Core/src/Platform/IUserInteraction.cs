@@ -19,6 +19,6 @@ namespace ZalbeRia.TechMobile.Core.Platform
         void ShowEmailApplication(Email email);
         Task<DialogFormResponse> ShowDialogForm(DialogForm dialogForm, string message, string title = "", string okButton = "OK", string cancelButton = "Cancel");
         void CloseApp();
-        void ShowToast(string msg, int sec = 6);
+        void ShowToast(string msg, int sec = ToastLength.Long);
     }
 }

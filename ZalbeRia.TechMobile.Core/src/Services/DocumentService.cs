@@ -83,8 +83,7 @@ namespace ZalbeRia.TechMobile.Core.Services
         {
             using (var client = Mvx.Resolve<HttpClient>())
             {
-                var result = await client.GetByteArrayAsync(encodedUrl);
-                return result;
+                return await client.GetByteArrayAsync(encodedUrl);
             }
         }
 

@@ -90,10 +90,9 @@ namespace ZalbeRia.TechMobile.Core.Services
         {
             try
             {
-                var dateTime = DateTime.Now;
                 Log log = new Log
                 {
-                    CreatedAt = dateTime,
+                    CreatedAt = DateTime.Now,
                     Method = request.Endpoint,
                     RequestPayload = PrepareSerializedRpcRequiest(request)
                 };
@@ -151,10 +150,9 @@ namespace ZalbeRia.TechMobile.Core.Services
         /// </summary>
         public async Task GetQueueAsync(string endpoint, string request)
         {
-            var dateTime = DateTime.Now;
             Log log = new Log
             {
-                CreatedAt = dateTime,
+                CreatedAt = DateTime.Now,
                 Method = endpoint,
                 RequestPayload = request
             };

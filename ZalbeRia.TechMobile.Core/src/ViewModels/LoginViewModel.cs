@@ -285,7 +285,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
 				var isRegistered = await _accountService.IsAccountRegistered(UserName);
 				IsBusy = false;
 
-				if (isRegistered == false)
+				if (!isRegistered)
 				{
 					ShowViewModel<DemographicsViewModel> (new { email = UserName });
 				}

@@ -116,9 +116,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
         public async void DeleteMessage(Message message)
         {
 	        IUserInteraction userInteraction = Mvx.Resolve<IUserInteraction>();
-	        bool result = await userInteraction.ConfirmAsync("Are you sure you want to delete this message?", "Confirm Delete", "OK", "Cancel");
-
-	        if (!result)
+	        if (!await userInteraction.ConfirmAsync("Are you sure you want to delete this message?", "Confirm Delete", "OK", "Cancel"))
 	        {
 		        return;
 	        }

@@ -68,9 +68,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels
                 return;
             }
             // The signature is sent as Base64 text in PhotoFormatBase64.
-            var content = (signArray != null) ? Convert.ToBase64String(signArray) : "";
-            
-            _deliverableItem.PhotoFormatBase64 = content;
+            _deliverableItem.PhotoFormatBase64 = Convert.ToBase64String(signArray);
 
             IsBusy = true;
 

@@ -45,8 +45,7 @@ namespace ZalbeRia.TechMobile.Core.Infrastructure.Jobs
                     workOrders.Add(workOrder);
                     // The flag is saved before notifying so each order is warned at most once.
                     workOrder.IsBeforeExpiredNotificatioinSent = true;
-                    var update = repository.UpdateAsync(workOrder);
-                    update.Wait();
+                    repository.UpdateAsync(workOrder).Wait();
                 }
             }
 

@@ -60,7 +60,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.Base
         // counting, so the first false hides it even if other work is still running.
         if (_isBusy == value)
           return;
-        if (value == true)
+        if (value)
         {
           Mvx.Resolve<IUserInteraction>().ShowLoading(string.IsNullOrEmpty(BasyText)
               ? Translater.T(LocalizeKey.Working)
@@ -93,7 +93,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.Base
     {
       // The token must stay referenced, because the messenger drops weakly held subscriptions once
       // their token is collected.
-      _connectivityToken = Messenger.SubscribeOnMainThread<ConnectivityStateMessage>(ConnectivityStateHandler); ;
+      _connectivityToken = Messenger.SubscribeOnMainThread<ConnectivityStateMessage>(ConnectivityStateHandler);
     }
 
     public virtual void DisAppearance()

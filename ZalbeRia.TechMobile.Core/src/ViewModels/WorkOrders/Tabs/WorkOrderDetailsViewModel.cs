@@ -447,7 +447,7 @@ namespace ZalbeRia.TechMobile.Core.ViewModels.WorkOrders.Tabs
 
         private async void ConfirmWorkOrder()
         {
-            var question = (_workOrder.ConfirmationGroup == "Confirm 24hrs") ?
+            var question = (_workOrder.ConfirmationGroup == ConfirmationType.Confirm24) ?
                 $"Do you want to confirm your schedule for Work Order #{_workOrder.ServerWorkOrderId}?" :
                 $"Do you want to confirm your appointment time for Work Order #{_workOrder.ServerWorkOrderId}?";
 
