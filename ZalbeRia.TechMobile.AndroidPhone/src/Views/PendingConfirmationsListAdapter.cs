@@ -4,6 +4,7 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using ZalbeRia.TechMobile.AndroidPhone.Views.UniversalWorkOrders;
+using ZalbeRia.TechMobile.Core.Domain;
 using ZalbeRia.TechMobile.Core.DomainEntities;
 using MvvmCross.Binding.Droid.BindingContext;
 
@@ -41,10 +42,10 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
                     // Orders in "Confirm 24hrs" form the schedule group and those in "Confirm
                     // 4hrs" the appointment group; orders in any other group are not shown.
                     List<WorkOrder> _scheduleConfirmation =
-                        ItemsSource.Cast<WorkOrder>().Where(a => a.ConfirmationGroup == "Confirm 24hrs").ToList();
+                        ItemsSource.Cast<WorkOrder>().Where(a => a.ConfirmationGroup == ConfirmationType.Confirm24).ToList();
 
                     List<WorkOrder> _appointmentConfirmation =
-                        ItemsSource.Cast<WorkOrder>().Where(a => a.ConfirmationGroup == "Confirm 4hrs").ToList();
+                        ItemsSource.Cast<WorkOrder>().Where(a => a.ConfirmationGroup == ConfirmationType.Confirm4).ToList();
 
                     // A group is added only when it has orders, so no empty headers appear;
                     // schedule always comes before appointment.

@@ -81,7 +81,7 @@ public override long GetItemId(int position)
             int imageResource = (int)typeof(Resource.Drawable).GetField("right_arrow_25x25px").GetValue(null);
             // The tick shows only for an exact, case-sensitive match on "Submitted"; every other
             // status, including null, keeps the arrow.
-            if (item.Status == "Submitted")
+            if (item.Status == Deliverable.SubmittedStatus)
                 imageResource = (int)typeof(Resource.Drawable).GetField("tick_25x25px").GetValue(null);
             buttonIndicatorImage.SetImageResource(imageResource);
 

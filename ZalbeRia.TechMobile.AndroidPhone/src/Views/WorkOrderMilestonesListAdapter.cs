@@ -85,7 +85,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
             var buttonIndicatorImage = convertView.FindViewById<ImageView>(Resource.Id.cellmilestoneImage);
             // Non-"Tech Edit" milestones always show the arrow. "Tech Edit" milestones show a tick
             // once MilestoneValue is non-empty.
-            if (item.MilestoneClass != "Tech Edit")
+            if (item.MilestoneClass != Milestone.TechEditClass)
             {
                 int imgResource = (int)typeof(Resource.Drawable).GetField("right_arrow_25x25px").GetValue(null);
                 buttonIndicatorImage.SetImageResource(imgResource);

@@ -73,7 +73,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
                 _milestone = value;
                 // Only "Tech Edit" milestones can be edited. Options take precedence over type
                 // "checkbox", and anything else falls back to the text box.
-                if (_milestone.MilestoneClass == "Tech Edit")
+                if (_milestone.MilestoneClass == Milestone.TechEditClass)
                 {
                     if (!String.IsNullOrEmpty(_milestone.Options))
                     {

@@ -106,7 +106,7 @@ namespace ZalbeRia.TechMobile.Core.Services
             await _repository.InsertAsync(offlineQueueItem);
             #endregion
 
-            deliverable.Status = "Submitted";
+            deliverable.Status = Deliverable.SubmittedStatus;
             await _repository.UpdateWithChildrenAsync(deliverable);
         }
 
@@ -172,7 +172,7 @@ namespace ZalbeRia.TechMobile.Core.Services
             await _repository.InsertAsync(offlineQueueItem);
             #endregion
 
-            deliverable.Status = "Submitted";
+            deliverable.Status = Deliverable.SubmittedStatus;
             await _repository.UpdateWithChildrenAsync(deliverable);
         }
 

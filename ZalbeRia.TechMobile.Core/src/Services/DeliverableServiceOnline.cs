@@ -58,7 +58,7 @@ namespace ZalbeRia.TechMobile.Core.Services
         public async Task<List<Deliverable>> GetDeliverablesByWorkOderId(string serverWorkOrderId)
         {
             return (await _workOrderService.GetWorkOrderByIdAsync(serverWorkOrderId))
-                .Deliverables.Where(a => a.customFormID == 0 || (a.customFormID > 0 && a.Status != "Submitted")).ToList();
+                .Deliverables.Where(a => a.customFormID == 0 || (a.customFormID > 0 && a.Status != Deliverable.SubmittedStatus)).ToList();
         }
 
         public async Task<Deliverable> GetDeliverablesById(int deliverableId)
@@ -92,7 +92,7 @@ namespace ZalbeRia.TechMobile.Core.Services
 
             // Status is set only after the upload is answered, so a failed upload leaves the
             // deliverable unsent and SubmitUnsentDeliverables will pick it up again.
-            deliverable.Status = "Submitted";
+            deliverable.Status = Deliverable.SubmittedStatus;
             await _repository.UpdateWithChildrenAsync(deliverable);
         }
 
@@ -143,7 +143,7 @@ namespace ZalbeRia.TechMobile.Core.Services
             if (await _communicationService.GetAsync<SetFileRequest, SetFileResponse>(request) == null)
                 throw new ServiceCustomException(Translater.T(LocalizeKey.ConnectivityProblem));
 
-            deliverable.Status = "Submitted";
+            deliverable.Status = Deliverable.SubmittedStatus;
             await _repository.UpdateWithChildrenAsync(deliverable);
         }
 
@@ -152,7 +152,7 @@ namespace ZalbeRia.TechMobile.Core.Services
             // Only deliverables that are not submitted and still hold photo data are resent;
             // entries without a photo are skipped.
             var deliverables = (await _workOrderService.GetWorkOrderByIdAsync(serverWorkOrderId))
-                .Deliverables.Where(x => x.Status != "Submitted" && !String.IsNullOrEmpty(x.PhotoFormatBase64));
+                .Deliverables.Where(x => x.Status != Deliverable.SubmittedStatus && !String.IsNullOrEmpty(x.PhotoFormatBase64));
 
             // They are sent one at a time, so the first failure stops the loop and the rest stay
             // unsent.
