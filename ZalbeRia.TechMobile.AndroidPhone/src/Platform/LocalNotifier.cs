@@ -67,8 +67,8 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Platform
             var count = orders.Count();
             if (count > 1)
             {
-                IEnumerable<string> titles = orders.Select(x => x.ServerWorkOrderId);
-                string commaSeparatedIds = string.Join(", ", titles);
+                IEnumerable<string> ids = orders.Select(x => x.ServerWorkOrderId);
+                string commaSeparatedIds = string.Join(", ", ids);
 
                 // For example, three orders give "3 work orders are going to expire: A1, A2, A3".
                 text = string.Format("{0} work orders are going to expire: {1}", count, commaSeparatedIds);

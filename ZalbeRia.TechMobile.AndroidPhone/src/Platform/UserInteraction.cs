@@ -199,7 +199,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Platform
         /// </summary>
         public Task<DialogFormResponse> ShowDialogForm(DialogForm dialogForm, string message, string title = "", string okButton = "OK", string cancelButton = "Cancel")
         {
-            var t = new TaskCompletionSource<DialogFormResponse>();
+            var tcs = new TaskCompletionSource<DialogFormResponse>();
 
             LinearLayout layout = new LinearLayout(this.CurrentActivity);
             layout.Orientation = Orientation.Vertical;
@@ -221,7 +221,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Platform
             // Cancel completes the task with Ok false.
             builder.SetNegativeButton(cancelButton, delegate (object senderAlert, DialogClickEventArgs args)
             {
-                t.SetResult(new DialogFormResponse { Values = keyValue.Select(x => new KeyValuePair<string, string>(x.Key, x.Value())).ToList() });
+                tcs.SetResult(new DialogFormResponse { Values = keyValue.Select(x => new KeyValuePair<string, string>(x.Key, x.Value())).ToList() });
             });
             builder.SetPositiveButton(okButton, delegate (object senderAlert, DialogClickEventArgs args)
             {
@@ -231,14 +231,14 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Platform
                     Values = keyValue.Select(x => new KeyValuePair<string, string>(x.Key, x.Value())).ToList()
                 };
 
-                t.SetResult(response);
+                tcs.SetResult(response);
             });
 
             var dialog = builder.Create();
             dialog.SetTitle(title);
             dialog.SetView(layout);
             dialog.Show();
-            return t.Task;
+            return tcs.Task;
         }
 
 

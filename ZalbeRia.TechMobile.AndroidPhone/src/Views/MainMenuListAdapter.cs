@@ -35,8 +35,8 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
             // avoid showing stale data.
             View view = convertView ?? _lInflater.Inflate(Resource.Layout.MainMenu_item, parent, false);
             var currentItem = ((JavaObjectWrapper<MainMenuItem>)this.GetItem(position)).Obj;
-            var text1 = view.FindViewById<TextView>(Resource.Id.main_menu_item_name_tv);
-            text1.Text = currentItem.Title;
+            var nameTextView = view.FindViewById<TextView>(Resource.Id.main_menu_item_name_tv);
+            nameTextView.Text = currentItem.Title;
             ImageView image = view.FindViewById<ImageView>(Resource.Id.main_menu_item_icon);
             // Icons are found by reflection on the drawable resource class, so ImgFName without
             // its ".png" must match a drawable name exactly; otherwise GetField returns null and

@@ -41,24 +41,24 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
 
                     // Orders in "Confirm 24hrs" form the schedule group and those in "Confirm
                     // 4hrs" the appointment group; orders in any other group are not shown.
-                    List<WorkOrder> _scheduleConfirmation =
+                    List<WorkOrder> scheduleOrders =
                         ItemsSource.Cast<WorkOrder>().Where(a => a.ConfirmationGroup == ConfirmationType.Confirm24).ToList();
 
-                    List<WorkOrder> _appointmentConfirmation =
+                    List<WorkOrder> appointmentOrders =
                         ItemsSource.Cast<WorkOrder>().Where(a => a.ConfirmationGroup == ConfirmationType.Confirm4).ToList();
 
                     // A group is added only when it has orders, so no empty headers appear;
                     // schedule always comes before appointment.
-                    if (_scheduleConfirmation.Any())
+                    if (scheduleOrders.Any())
                     {
                         _listDataHeader.Add(scheduleConfirmation);
-                        _dictionary.Add(scheduleConfirmation, _scheduleConfirmation);
+                        _dictionary.Add(scheduleConfirmation, scheduleOrders);
                     }
 
-                    if (_appointmentConfirmation.Any())
+                    if (appointmentOrders.Any())
                     {
                         _listDataHeader.Add(appointmentConfirmation);
-                        _dictionary.Add(appointmentConfirmation, _appointmentConfirmation);
+                        _dictionary.Add(appointmentConfirmation, appointmentOrders);
                     }
                 }
 

@@ -65,8 +65,8 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
 
                 // Spinner positions follow the enumeration order of SkillOptions.Values, and
                 // Strength is stored as that position index.
-                var scheduleStatus = skill.Skill.SkillOptions.Values.ToArray();
-                var adapter = new ArrayAdapter(_context, Android.Resource.Layout.SimpleSpinnerItem, scheduleStatus);
+                var strengthOptions = skill.Skill.SkillOptions.Values.ToArray();
+                var adapter = new ArrayAdapter(_context, Android.Resource.Layout.SimpleSpinnerItem, strengthOptions);
 
                 var selectedStrength = skill.Skill.Strength;
                 skillStrengthSpinner.Adapter = adapter;

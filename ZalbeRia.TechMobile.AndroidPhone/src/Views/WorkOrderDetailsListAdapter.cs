@@ -69,14 +69,14 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
                 var itemTitle = (TextView)item.FindViewById(Resource.Id.ItemTitle);
                 var itemValue = (TextView)item.FindViewById(Resource.Id.ItemValue);
                 var webView = (WebView)item.FindViewById(Resource.Id.WebView);
-                var webicon = (LinearLayout)item.FindViewById(Resource.Id.WebContainer);
+                var webContainer = (LinearLayout)item.FindViewById(Resource.Id.WebContainer);
 
                 itemTitle.Text = repItem.Title;
                 // The match is an exact string compare, so a renamed or localized title shows raw
                 // markup as plain text instead of HTML.
                 if (representItem.SectionTitle == "Description")
                 {
-                    webicon.Visibility = ViewStates.Gone;
+                    webContainer.Visibility = ViewStates.Gone;
                     webView.Visibility = ViewStates.Visible;
                     // Only the web view gets the value here; itemValue keeps its layout text for
                     // Description rows.

@@ -51,8 +51,8 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views.WorkOrderTabs.Tabs.WorkOrderDoc
         {
             // The copy goes to the app's own cache folder under the file's own name, so a second
             // document with the same name overwrites the first.
-            var externalPath = CopyToExternalStorage(message);
-            var uri = CreateFileUri(externalPath);
+            var cachePath = CopyToCacheFolder(message);
+            var uri = CreateFileUri(cachePath);
             var intent = CreateIntent(uri);
             try
             {
@@ -84,28 +84,28 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views.WorkOrderTabs.Tabs.WorkOrderDoc
             return intent;
         }
 
-        private static global::Android.Net.Uri CreateFileUri(string externalPath)
+        private static global::Android.Net.Uri CreateFileUri(string cachePath)
         {
-            var saveLocation = new JavaIO.File(externalPath);
+            var saveLocation = new JavaIO.File(cachePath);
             // A content URI from the app's file provider: the viewer reads the private copy through
             // the intent's read grant.
             return global::Android.Support.V4.Content.FileProvider.GetUriForFile(Application.Context, Application.Context.PackageName + ".fileprovider", saveLocation);
         }
 
-        private static string CopyToExternalStorage(OpenDocumentMessage message)
+        private static string CopyToCacheFolder(OpenDocumentMessage message)
         {
             var jIOFile = new JavaIO.File(message.Path);
 
             // Example: a message path ending in "report.pdf" becomes the app's cache folder plus
             // "/report.pdf".
-            var externalPath = Application.Context.CacheDir.Path + "/" + jIOFile.Name;
+            var cachePath = Application.Context.CacheDir.Path + "/" + jIOFile.Name;
 
             // The whole file is read into memory before writing, so very large attachments cost
             // their full size in memory.
             var bytes = File.ReadAllBytes(message.Path);
-            File.WriteAllBytes(externalPath, bytes);
+            File.WriteAllBytes(cachePath, bytes);
 
-            return externalPath;
+            return cachePath;
         }
 
         public override void UnSubscriber()
