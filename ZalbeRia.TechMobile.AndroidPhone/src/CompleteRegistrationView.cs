@@ -27,7 +27,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone
         {
             base.Subscriber();
             // The handler runs on the main thread because it builds and shows a dialog.
-            _infoMessageToken = _infoMessageToken = Messenger.SubscribeOnMainThread<InfoMessage>(CompleteMessage);
+            _infoMessageToken = Messenger.SubscribeOnMainThread<InfoMessage>(CompleteMessage);
         }
 
         private void CompleteMessage(InfoMessage message)

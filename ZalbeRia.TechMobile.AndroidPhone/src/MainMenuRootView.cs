@@ -45,7 +45,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone
             CrashManager.Register(this, "<hockeyapp-app-id>");
 
             _drawerLayout = FindViewById<DrawerLayout>(Resource.Id.MenuDrawerLayout);
-            _drawerLayout.SetDrawerShadow(Resource.Drawable.drawer_shadow, (int)Android.Support.V4.View.GravityCompat.End);
+            _drawerLayout.SetDrawerShadow(Resource.Drawable.drawer_shadow, Android.Support.V4.View.GravityCompat.End);
             _drawerList = FindViewById<MvxListView>(Resource.Id.left_drawer);
             // The adapter gets the activity's binding context so drawer rows bind against this
             // view model.

@@ -55,8 +55,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone
         {
             get
             {
-                var dictionary = base.ViewNamespaceAbbreviations;
-                return dictionary;
+                return base.ViewNamespaceAbbreviations;
             }
         }
         protected override IMvxAndroidViewPresenter CreateViewPresenter()

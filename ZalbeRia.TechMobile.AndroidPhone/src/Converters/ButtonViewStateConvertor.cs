@@ -12,8 +12,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Converters
     {
         protected override ViewStates Convert(bool value, Type targetType, object parameter, CultureInfo culture)
         {
-            var g = value ? ViewStates.Gone : ViewStates.Visible;
-            return g;
+            return value ? ViewStates.Gone : ViewStates.Visible;
         }
     }
 }

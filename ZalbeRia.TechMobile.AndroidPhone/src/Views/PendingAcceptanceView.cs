@@ -44,7 +44,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
             set
             {
                 // False is ignored, which includes the reset written back below.
-                if (value == false)
+                if (!value)
                     return;
 
                 _listAdapter.NotifyDataSetChanged(); 

@@ -87,7 +87,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
                 for (int i = 0; i < _listAdapter.Count; i++)
                 {
                     _listView.ExpandGroup(i);
-                };
+                }
             }
         }
 

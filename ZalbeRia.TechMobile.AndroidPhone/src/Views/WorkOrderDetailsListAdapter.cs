@@ -28,8 +28,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views
         public WorkOrderDetailsListAdapter(Context context, List<WorkOrderDetailsRepresentModel> workOrderDetailsRepresentModels)
         {
             _workOrderDetailsRepresentModels = workOrderDetailsRepresentModels;
-            // "layout_inflater" is the system service name behind Context.LayoutInflaterService.
-            _lInflater =  (LayoutInflater )context.GetSystemService("layout_inflater");
+            _lInflater =  (LayoutInflater )context.GetSystemService(Context.LayoutInflaterService);
             _context = context;
         }
         public override int Count

@@ -69,7 +69,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views.UniversalWorkOrders
         }
         public override Java.Lang.Object GetChild(int groupPosition, int childPosition)
         {
-            var wo = (WorkOrder)this.ListDataChild[_listDataHeader[groupPosition]][childPosition];
+            var wo = this.ListDataChild[_listDataHeader[groupPosition]][childPosition];
             // The return type must be a Java.Lang.Object, so the managed work order travels inside
             // a wrapper.
             return new JavaObjectWrapper<WorkOrder>() { Obj = wo };
@@ -84,7 +84,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views.UniversalWorkOrders
           bool isLastChild, View convertView, ViewGroup parent)
         {
 
-            var wo = (WorkOrder)((JavaObjectWrapper<WorkOrder>)GetChild(
+            var wo = ((JavaObjectWrapper<WorkOrder>)GetChild(
                       groupPosition, childPosition)).Obj;
 
             // Android passes a recycled row when it has one. Inflate only when there is none.
@@ -126,7 +126,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views.UniversalWorkOrders
         public override Java.Lang.Object GetGroup(int groupPosition)
         {
             // Returns an empty header if the keys have not been built yet.
-            return _listDataHeader != null ? (Java.Lang.Object)_listDataHeader[groupPosition] : "";
+            return _listDataHeader != null ? _listDataHeader[groupPosition] : "";
 
         }
         public override long GetGroupId(int groupPosition)

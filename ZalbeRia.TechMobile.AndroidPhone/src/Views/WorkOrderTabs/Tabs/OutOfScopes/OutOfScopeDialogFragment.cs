@@ -16,8 +16,7 @@ namespace ZalbeRia.TechMobile.AndroidPhone.Views.WorkOrderTabs.Tabs.OutOfScopes
         public static OutOfScopeDialogFragment NewInstance()
         {
 
-            var frag = new OutOfScopeDialogFragment { Arguments = new Bundle() };
-            return frag;
+            return new OutOfScopeDialogFragment { Arguments = new Bundle() };
         }
 
         public override Dialog OnCreateDialog(Bundle savedState)
