@@ -198,21 +198,21 @@ namespace Android.App
 
         public class Builder : Java.Lang.Object
         {
-            readonly Notification _n = new Notification();
+            readonly Notification _notification = new Notification();
 
             public Builder(Context context) { }
 
-            public Builder SetContentTitle(string title) { _n.ContentTitle = title; return this; }
+            public Builder SetContentTitle(string title) { _notification.ContentTitle = title; return this; }
 
-            public Builder SetContentText(string text) { _n.ContentText = text; return this; }
+            public Builder SetContentText(string text) { _notification.ContentText = text; return this; }
 
-            public Builder SetSmallIcon(int icon) { _n.SmallIcon = icon; return this; }
+            public Builder SetSmallIcon(int icon) { _notification.SmallIcon = icon; return this; }
 
-            public Builder SetDefaults(NotificationDefaults defaults) { _n.Defaults = defaults; return this; }
+            public Builder SetDefaults(NotificationDefaults defaults) { _notification.Defaults = defaults; return this; }
 
             public Notification Build() => new Notification
             {
-                ContentTitle = _n.ContentTitle, ContentText = _n.ContentText, SmallIcon = _n.SmallIcon, Defaults = _n.Defaults
+                ContentTitle = _notification.ContentTitle, ContentText = _notification.ContentText, SmallIcon = _notification.SmallIcon, Defaults = _notification.Defaults
             };
         }
     }

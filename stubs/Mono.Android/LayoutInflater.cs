@@ -182,11 +182,11 @@ namespace Android.Util
         {
             switch (value)
             {
-                case null: case "wrap_content": return -2;
-                case "match_parent": case "fill_parent": return -1;
+                case null: case "wrap_content": return Views.ViewGroup.LayoutParams.WrapContent;
+                case "match_parent": case "fill_parent": return Views.ViewGroup.LayoutParams.MatchParent;
             }
             var digits = new string(value.TakeWhile(c => char.IsDigit(c) || c == '-').ToArray());
-            return int.TryParse(digits, out var n) ? n : -2;
+            return int.TryParse(digits, out var n) ? n : Views.ViewGroup.LayoutParams.WrapContent;
         }
 
         public static string ResolveText(string value)

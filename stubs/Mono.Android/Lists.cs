@@ -93,7 +93,7 @@ namespace Android.Widget
         public override int Count => _objects.Count;
 
         public override Java.Lang.Object GetItem(int position) =>
-            _objects[position] as Java.Lang.Object ?? (Java.Lang.Object)_objects[position]?.ToString();
+            _objects[position] as Java.Lang.Object ?? _objects[position]?.ToString();
 
         public override long GetItemId(int position) => position;
 

@@ -41,7 +41,6 @@ namespace Xamarin.Controls
 
         public ImageView BackgroundImageView { get; }
 
-
         public bool IsBlank => _strokes.Count == 0;
 
         /// <summary>Harness: the user draws a stroke through the points x0, y0, x1, y1, ...</summary>

@@ -163,7 +163,7 @@ namespace Phone
                     if (RowNumber(list, i) == string.Join(".", position))
                     {
                         var row = list.GetChildAt(i);
-                                                Device.Post(() => { if (longClick) list.PerformItemLongClick(row, i, i); else list.PerformItemClick(row, i, i); });
+                        Device.Post(() => { if (longClick) list.PerformItemLongClick(row, i, i); else list.PerformItemClick(row, i, i); });
                         return null;
                     }
                 return "no row " + string.Join(" ", position);

@@ -8,7 +8,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using SQLite.Net;
 using SQLiteNetExtensions.Attributes;
-using TableMapping = SQLite.TableMapping;
 
 namespace SQLiteNetExtensions.Attributes
 {

@@ -241,16 +241,16 @@ namespace TechApi
         {
             var t = Auth(p);
             var id = Str(p, "ReferenceID");
-            var deliverable = string.Equals(Str(p, "ReferenceType"), "DELIVERABLE", Nocase);
-            var (w, d) = deliverable ? FindDeliverable(t, id) : (Own(t, id), (Deliverable)null);
-            if (deliverable && (d == null || d.customFormID == 0)) throw new RpcFault(-32004, $"Deliverable {id} has no form.");
-            var formId = deliverable ? d.customFormID : w.CheckOutFormID;
+            var isDeliverable = string.Equals(Str(p, "ReferenceType"), "DELIVERABLE", Nocase);
+            var (w, d) = isDeliverable ? FindDeliverable(t, id) : (Own(t, id), (Deliverable)null);
+            if (isDeliverable && (d == null || d.customFormID == 0)) throw new RpcFault(-32004, $"Deliverable {id} has no form.");
+            var formId = isDeliverable ? d.customFormID : w.CheckOutFormID;
             var form = S.Forms.GetValueOrDefault(formId);
             return new JObject
             {
-                ["CustomFormID"] = form == null ? 0 : formId, ["ReferenceType"] = deliverable ? "DELIVERABLE" : "WORKORDER", ["ReferenceID"] = id,
+                ["CustomFormID"] = form == null ? 0 : formId, ["ReferenceType"] = isDeliverable ? "DELIVERABLE" : "WORKORDER", ["ReferenceID"] = id,
                 ["Title"] = form?["Title"] ?? "Check Out", ["Status"] = "Complete",
-                ["PhoneNumber"] = deliverable ? "" : w.PhoneNumber, ["PhoneMessage"] = deliverable ? "" : w.PhoneMessage,
+                ["PhoneNumber"] = isDeliverable ? "" : w.PhoneNumber, ["PhoneMessage"] = isDeliverable ? "" : w.PhoneMessage,
                 ["CustomForm"] = form?.DeepClone() ?? new JObject { ["Title"] = "Check Out", ["Fields"] = new JArray() },
                 ["FormValues"] = new JArray()
             };

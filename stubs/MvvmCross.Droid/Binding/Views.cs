@@ -67,7 +67,7 @@ namespace MvvmCross.Binding.Droid.Views
         public override int Count => _itemsSource?.Count() ?? 0;
 
         public override Java.Lang.Object GetItem(int position)
-            => GetRawItem(position) as Java.Lang.Object ?? (Java.Lang.Object)GetRawItem(position)?.ToString();
+            => GetRawItem(position) as Java.Lang.Object ?? GetRawItem(position)?.ToString();
 
         public override long GetItemId(int position) => position;
 
@@ -119,7 +119,7 @@ namespace MvvmCross.Binding.Droid.Views
         public virtual object GetRawItem(int groupPosition, int position) => ((IEnumerable)GetRawItem(groupPosition)).ElementAt(position);
 
         public virtual Java.Lang.Object GetChild(int groupPosition, int childPosition)
-            => GetRawItem(groupPosition, childPosition) as Java.Lang.Object ?? (Java.Lang.Object)GetRawItem(groupPosition, childPosition)?.ToString();
+            => GetRawItem(groupPosition, childPosition) as Java.Lang.Object ?? GetRawItem(groupPosition, childPosition)?.ToString();
 
         public virtual long GetChildId(int groupPosition, int childPosition) => childPosition;
 
