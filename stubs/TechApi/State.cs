@@ -49,7 +49,7 @@ namespace TechApi
         public int ExpectedDurationMinutes, OnsiteDurationMinutes, TimeOnsiteMinutes, CheckOutFormID;
         public DateTime ServiceDate;
         public DateTime? EarliestServiceDate, LatestServiceDate, StartServiceDate, EndServiceDate;
-        // Seed offsets: ServiceDate = now + ServiceIn hours (kept on today's date when Today), the window
+        // Seed offsets: ServiceDate = now + ServiceIn hours (kept on today's date when Today, off it when not), the window
         // is ServiceDate -/+ Window hours, a checked-in order started CheckedInMinutesAgo (else at ServiceDate).
         public double ServiceIn, Window;
         public bool Today;
@@ -184,6 +184,7 @@ namespace TechApi
             var sd = now.AddHours(w.ServiceIn);
             sd = new DateTime(sd.Year, sd.Month, sd.Day, sd.Hour, sd.Minute, 0);
             if (w.Today && sd.Date != now.Date) sd = sd < now ? now.Date.AddMinutes(1) : now.Date.AddDays(1).AddMinutes(-1);
+            if (!w.Today && sd.Date == now.Date) sd = sd < now ? now.Date.AddMinutes(-1) : now.Date.AddDays(1);
             w.ServiceDate = sd;
             if (w.Window > 0) { w.EarliestServiceDate = sd.AddHours(-w.Window); w.LatestServiceDate = sd.AddHours(w.Window); }
             if (w.IsCheckedIn && w.StartServiceDate == null)
